@@ -1,0 +1,10 @@
+using UnityEngine;
+using NaughtyAttributes;
+public class GetAssemblyQualifiedName : MonoBehaviour
+{
+    public MonoBehaviour scriptToCheck;
+    [Button("Print Name")]
+    public void PrintName()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Takes all its behaviour from ProgressReaderShortcut and adds nothing.
+/// </summary>
+public class GroveBridgeShortcut : ProgressReaderShortcut
+{
+}

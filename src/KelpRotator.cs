@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class KelpRotator : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

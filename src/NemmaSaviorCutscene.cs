@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class NemmaSaviorCutscene : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+    void Update()
+    {
+    }
+}

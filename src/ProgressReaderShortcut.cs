@@ -1,0 +1,6 @@
+/// <summary>
+/// Takes all its behaviour from ProgressReaderAnimator and adds nothing.
+/// </summary>
+public class ProgressReaderShortcut : ProgressReaderAnimator
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// It has no members and does nothing at runtime.
+/// </summary>
+public class ReadMe : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using NaughtyAttributes;
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode as well as play mode.
+/// </summary>
+[ExecuteAlways]
+public class ShellAlignment : MonoBehaviour
+{
+}

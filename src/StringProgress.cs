@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Overrides UpdateState with an empty body, so a progress update changes nothing here.
+/// </summary>
+public class StringProgress : ProgressReaderBase
+{
+    public override void UpdateState(ProgressData data)
+    {
+    }
+}
