@@ -84,7 +84,7 @@ public class Aggravation : StatusEffect
         {
             if (affectedEntities.Contains(e.source))
             {
-                if (e.damageType == HitEvent.DAMAGETYPE.NORMAL)
+                if (e.damageType == HitEvent.DAMAGETYPE.MELEE)
                 {
                     e.source.view.AddHitPause(HITWEIGHT.Heavy);
                     if(!destroying) {

@@ -2,7 +2,6 @@ using PelbeLia;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Enemy = PelbeLia.Enemy;
 
 // ReSharper disable once CheckNamespace
 public class AreaManager : MonoBehaviour
@@ -28,7 +27,7 @@ public class AreaManager : MonoBehaviour
         int count = 0;
         // Includes inactive objects only if FindObjectsOfType does; the activeInHierarchy test
         // filters them anyway.
-        var enemies = FindObjectsOfType<PelbeLia.Enemy>();
+        var enemies = FindObjectsOfType<Enemy>();
         foreach (var enemy in enemies)
         {
             // Inactive enemies add nothing to the total; with no enemies the result is 0.

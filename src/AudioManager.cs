@@ -119,7 +119,7 @@ public class AudioManager {
     /// The setting argument is ignored; every VCA is refreshed on each call. A mute flag forces its
     /// group to 0 regardless of the stored volume.
     /// </summary>
-    public static void UpdateVolume(string setting) {
+    public static void UpdateVolume(string setting = "") {
         //master
         masterVCA.setVolume(masterMuted ? 0 : masterVol);
         //sound

@@ -50,7 +50,7 @@ public class BreakableWall : TriggerZone
 		}
 		lobster.rb.isKinematic = false;
 		lobster.hasBrain = true;
-		lobster.ForceIKActive(active: true);
+		lobster.ForceIKActive(enabled: true);
 		lobster.view.anim.Play("KoolAid");
 		// Records the wall as broken for good in the progress save.
 		CrabFile.current.progressData[ProgressData.ShallowsProgress.LobsterWallPermaBroken].unlocked = true;

@@ -423,7 +423,7 @@ public class CameraController : MonoBehaviour
     private Transform _cct { get; set; }
     
     private CinemachineVirtualCameraBase _activeCamera;
-    private TeltavexCamera.CameraTakeover _activeTakeover;
+    private CameraTakeover _activeTakeover;
 
     private CinemachineBlendOverride _blendOverride;
 
@@ -650,7 +650,7 @@ public class CameraController : MonoBehaviour
         CenterCamera(defaultCamera, desiredOrientation, true, true, settings.manualReCenterTime);
     }
 
-    private void DoCameraUpdate()
+    internal void DoCameraUpdate()
     {
         var marker = TeltavexUtilities.ProfilerMarkers.CameraProfiler.CameraUpdate.Auto();
         CameraUpdate_impl();
@@ -1556,7 +1556,7 @@ public class CameraController : MonoBehaviour
     /// <summary>
     /// Sets camera to not render certain player GameObjects when in FPV.
     /// </summary>
-    public void TurnPlayerInvisible(bool invisible)
+    public void TurnPlayerInvisible(bool invisible = true)
     {
         // Switches between the player-invisible layers and the culling mask captured in Awake.
         cam.cullingMask = invisible ? (GlobalSettings.settings.cameraPlayerInvisibleLayers.value) : cameraDefaultLayers;
@@ -2273,7 +2273,7 @@ public class CameraController : MonoBehaviour
         vCam.LookAt = sourceCam.LookAt;
     }
 
-    public void StartTakeover(in TeltavexCamera.CameraTakeover takeover)
+    public void StartTakeover(in CameraTakeover takeover)
     {
         if (state == CameraState.Takeover)
         {
@@ -2297,12 +2297,12 @@ public class CameraController : MonoBehaviour
     
     public static void StartDispatchTakeover(Vector3 targetPosition, Transform targetView)
     {
-        TeltavexCamera.CameraTakeover takeover =
-            new TeltavexCamera.CameraTakeover(
+        CameraTakeover takeover =
+            new CameraTakeover(
                 instance, 
                 instance.dispatchCamera,
                 TrackingMode.Focusing,
-                shouldAssignTransforms: false
+                assignTransforms: false
             );
 
         // The dispatch camera is mirrored to whichever side of the target the follow view already

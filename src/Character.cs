@@ -932,7 +932,7 @@ public class Character : InteractableEntity
                     grabbedEntity.transform.position = hit.point;
 
                     if (grabbedEntity is Player playa)
-                        playa.GetStunned(ignoreVulperaPassive: true, ignoreShieldSparks: true, ignoreHurtAnimation: true);
+                        playa.GetStunned(playVO: false, force: true, giveIFrames: true);
                 }
 
             }
@@ -950,7 +950,7 @@ public class Character : InteractableEntity
                         grabbedEntity.transform.position = hit.point + (from - grabbedEntity.transform.position).normalized;
 
                         if (grabbedEntity is Player playa)
-                            playa.GetStunned(ignoreVulperaPassive: true, ignoreShieldSparks: true, ignoreHurtAnimation: true);
+                            playa.GetStunned(playVO: false, force: true, giveIFrames: true);
                     }
                 }
             }

@@ -2,6 +2,16 @@ using UnityEngine;
 
 public class Crab : Enemy
 {
+	/// <summary>
+	/// Indices passed to AnimationTrigger, which BossBanter entries match by playOnAnimationTrigger.
+	/// They start at 100, clear of the small indices that animation clip events send.
+	/// </summary>
+	public enum AnimationEvents
+	{
+		FirthDeathBanter = 100,
+		FirthTeleport = 101,
+	}
+
 	[HideInInspector]
 	private ProceduralLegController _legController;
 	public ProceduralLegController legController

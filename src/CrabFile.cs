@@ -152,7 +152,7 @@ public class CrabFile : ScriptableObject
 	{
 	}
 
-	public static void TutorialSeen(string id, bool isSidePrompt)
+	public static void TutorialSeen(string id, bool isSidePrompt = false)
 	{
 		current.SetBool(GetTutorialID(id, isSidePrompt), true);
 	}
@@ -162,7 +162,7 @@ public class CrabFile : ScriptableObject
 		current.SetBool(GetTutorialID(id, isSidePrompt), false);
 	}
 
-	public static bool IsTutorialSeen(string id, bool isSidePrompt)
+	public static bool IsTutorialSeen(string id, bool isSidePrompt = false)
 	{
 		return current.GetBool(GetTutorialID(id, isSidePrompt));
 	}

@@ -9,7 +9,7 @@ public class CurrencyCollectable : Collectable
     {
         // Umami pickups ignore amount: the HUD text always moves by 1 and the player always gains
         // 100. Only other currencies go to the wallet.
-        if (currencyType == InventoryData.CURRENCY.Umami)
+        if (currencyType == InventoryData.CURRENCY.UmamiCrystals)
         {
             GUIManager.instance.HUD.UpdateUmamiText(1);
             Player.singlePlayer.GainUmami(100f);

@@ -1005,6 +1005,146 @@ public partial class DialogueManager : MonoBehaviour{
         }
     }
 
+    /// <summary>
+    /// This expects "npcName, targetName". The target is a character with that speaker ID or else
+    /// a cutscene spot. An NPC also aims its head at the target; with the player, or a target that
+    /// is not found, its head goes back to following the player.
+    /// </summary>
+    private void TrySetNPCLook(){
+        var result = TryGetTagSplit("look");
+        if(result != null && result.Length == 2){
+            var npcName = result[0];
+            var targetName = result[1];
+            if(NPC.TryGetClosestCharacterbySpeakerID(in npcName, out Character looker)){
+                Transform target = null;
+                if(NPC.TryGetClosestCharacterbySpeakerID(in targetName, out Character targetCharacter)){
+                    target = targetCharacter.transform;
+                }else{
+                    CutsceneSpot spot = CutsceneSpot.GetSpot(targetName);
+                    if(spot){
+                        target = spot.transform;
+                    }
+                }
+                if(looker is NPC npc){
+                    npc.lookTarget = target == Player.singlePlayer.transform ? null : target;
+                }
+                if(target){
+                    Vector3 direction = target.position - looker.transform.position;
+                    direction.y = 0;
+                    if(direction.sqrMagnitude > 0){
+                        if(looker is Player lookingPlayer){
+                            lookingPlayer.CutsceneLook(direction);
+                        }else{
+                            looker.lookVector = direction;
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// This expects "objectName, spotName". The object is a character with that speaker ID or else
+    /// a cutscene spot, and it is put at the spot facing the spot's forward.
+    /// </summary>
+    private void TryMoveObject(){
+        var result = TryGetTagSplit("move");
+        if(result != null && result.Length == 2){
+            var objectName = result[0];
+            CutsceneSpot targetSpot = CutsceneSpot.GetSpot(result[1]);
+            if(targetSpot){
+                if(NPC.TryGetClosestCharacterbySpeakerID(in objectName, out Character character)){
+                    character.transform.position = targetSpot.transform.position;
+                    if(character is Player movedPlayer){
+                        movedPlayer.SnapLook(targetSpot.transform.forward);
+                    }else{
+                        character.lookVector = targetSpot.transform.forward;
+                    }
+                }else{
+                    CutsceneSpot spot = CutsceneSpot.GetSpot(objectName);
+                    if(spot){
+                        spot.transform.position = targetSpot.transform.position;
+                        spot.transform.rotation = targetSpot.transform.rotation;
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// This expects "npcName, spotName, seconds". The NPC turns toward the spot and walks there
+    /// over that many seconds. An unparsable time is logged and nothing walks.
+    /// </summary>
+    private void TryWalkNPC(){
+        var result = TryGetTagSplit("walk");
+        if(result != null && result.Length == 3){
+            var npcName = result[0];
+            CutsceneSpot spot = CutsceneSpot.GetSpot(result[1]);
+            if(spot && NPC.TryGetClosestCharacterbySpeakerID(in npcName, out Character walker)){
+                try{
+                    float time = float.Parse(result[2]);
+                    Vector3 direction = spot.transform.position - walker.transform.position;
+                    direction.y = 0;
+                    if(direction.sqrMagnitude > 0){
+                        walker.lookVector = direction;
+                    }
+                    StartCoroutine(WalkNPCRoutine(walker, spot, time));
+                }catch(Exception e){
+                    Teltavex.LogError("Failed to parse float. " + e);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// This expects "name, state". A character with that speaker ID plays the state on its view's
+    /// animator; otherwise the first animator under a cutscene spot of that name plays it.
+    /// </summary>
+    private void TryPlayAnimation(){
+        var result = TryGetTagSplit("anim");
+        if(result != null && result.Length == 2){
+            var ownerName = result[0];
+            Animator animator = null;
+            if(NPC.TryGetClosestCharacterbySpeakerID(in ownerName, out Character character)){
+                if(character.hasView && character.view.hasAnim){
+                    animator = character.view.anim;
+                }
+            }else{
+                CutsceneSpot spot = CutsceneSpot.GetSpot(ownerName);
+                if(spot){
+                    animator = spot.GetComponentInChildren<Animator>();
+                }
+            }
+            if(animator){
+                animator.Play(result[1]);
+            }
+        }
+    }
+
+    /// <summary>
+    /// This expects "name, trigger" and finds the animator the same way as TryPlayAnimation.
+    /// </summary>
+    private void TryPlayAnimationTrigger(){
+        var result = TryGetTagSplit("animTrigger");
+        if(result != null && result.Length == 2){
+            var ownerName = result[0];
+            Animator animator = null;
+            if(NPC.TryGetClosestCharacterbySpeakerID(in ownerName, out Character character)){
+                if(character.hasView && character.view.hasAnim){
+                    animator = character.view.anim;
+                }
+            }else{
+                CutsceneSpot spot = CutsceneSpot.GetSpot(ownerName);
+                if(spot){
+                    animator = spot.GetComponentInChildren<Animator>();
+                }
+            }
+            if(animator){
+                animator.SetTrigger(result[1]);
+            }
+        }
+    }
+
     public void SetVOPaused(bool paused){
         if(currentVOInstance.isValid()){
             currentVOInstance.setPaused(paused);
@@ -1767,6 +1907,16 @@ public partial class DialogueManager : MonoBehaviour{
     }
     #endregion
     #region INVOKERS
+    /// <summary>
+    /// This expects "npcName, methodName" and runs after the line's box is shown.
+    /// </summary>
+    private void TryInvokeNPCMethod(){
+        var result = TryGetTagSplit("invoke");
+        if(result != null && result.Length == 2){
+            TryInvokeNPC(result[0], result[1]);
+        }
+    }
+
     /// <summary>
     /// A character with this speaker ID is tried first, then a cutscene spot with the same name. If
     /// neither is found, nothing happens.

@@ -54,7 +54,7 @@ public class DrunkenClaw : StatusEffect
     {
         if (e.source)
         {
-            if (e.damageType == HitEvent.DAMAGETYPE.NORMAL)
+            if (e.damageType == HitEvent.DAMAGETYPE.MELEE)
             {
                 if (affectedEntities.Contains(e.source))
                 {

@@ -8,7 +8,6 @@ using Cinemachine;
 using PelbeLia;
 using DG.Tweening;
 using FMOD.Studio;
-using PelbeLia.Shells;
 using PelbeLia.Enemies;
 
 public class Enemy : Character, IFocusTarget, GameManager.ICullable
@@ -1194,7 +1193,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 
 		if(clipsDrop != 0)
 		{
-			CrabFile.current.inventoryData.wallet.AddCurrency(InventoryData.CURRENCY.Clips, clipsDrop, forceCashUp: true);
+			CrabFile.current.inventoryData.wallet.AddCurrency(InventoryData.CURRENCY.Clips, clipsDrop, updateCurrencyText: true);
 
 			// One particle per 5 clips, rounded. Example: 12 clips gives 2.
 			ParticleManager.instance.SpawnClips(GetFocusPos(),Mathf.RoundToInt(clipsDrop/5f));
@@ -1548,7 +1547,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 	
 	public static float GetDamageShakeAmount(HitEvent e)
 	{
-		if(e.hitWeight == HITWEIGHT.None) {return 0.5f;}
+		if(e.hitWeight == HITWEIGHT.Phantom) {return 0.5f;}
 		if(e.hitWeight == HITWEIGHT.Default) {return 1;}
 		if(e.hitWeight == HITWEIGHT.Heavy) {return 3;}
 		if(e.hitWeight == HITWEIGHT.UltraHeavy) {return 4;}
@@ -1607,7 +1606,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 			}
 			else
 			{
-				if(e.hitWeight != HITWEIGHT.None)
+				if(e.hitWeight != HITWEIGHT.Phantom)
 				{
 					if(!e.hurtbox || !e.hurtbox.skipHitPause)
 					{
@@ -1701,7 +1700,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 			}
 		}
 		
-		GetKnocked(e, includesKnockback: true);
+		GetKnocked(e, cancelExistingVelocity: true);
 		
 		return didParry;
 	}
@@ -1813,7 +1812,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		}
 		
 		// With e null (the context-menu break) GetKnocked receives null.
-		GetKnocked(e, includesKnockback: true);
+		GetKnocked(e, cancelExistingVelocity: true);
 	}
 
 	/// <summary>
@@ -1916,24 +1915,24 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		{
 			return;
 		}
-		if(e.hitWeight == HITWEIGHT.None){return;}
+		if(e.hitWeight == HITWEIGHT.Phantom){return;}
 		if(e.hitWeight == HITWEIGHT.Default)
 		{
-			if(weight == CHARACTERWEIGHT.Light)
+			if(weight == CHARACTERWEIGHT.Small)
 			{
 				GetStunned(e);
 			}
 		}
 		else if(e.hitWeight == HITWEIGHT.Heavy)
 		{
-			if(weight == CHARACTERWEIGHT.Light || weight == CHARACTERWEIGHT.Medium)
+			if(weight == CHARACTERWEIGHT.Small || weight == CHARACTERWEIGHT.Medium)
 			{
 				GetStunned(e);
 			}
 		}
 		else if(e.hitWeight == HITWEIGHT.UltraHeavy)
 		{
-			if(weight == CHARACTERWEIGHT.Light || weight == CHARACTERWEIGHT.Medium || weight == CHARACTERWEIGHT.Large)
+			if(weight == CHARACTERWEIGHT.Small || weight == CHARACTERWEIGHT.Medium || weight == CHARACTERWEIGHT.Large)
 			{
 				GetStunned(e);
 			}
@@ -1942,7 +1941,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		{
 			// UltraHeavy and lighter hits never stun a Colossal enemy, and no hit weight stuns
 			// classes heavier than Colossal.
-			if(weight == CHARACTERWEIGHT.Light || weight == CHARACTERWEIGHT.Medium || weight == CHARACTERWEIGHT.Large || weight == CHARACTERWEIGHT.Colossal)
+			if(weight == CHARACTERWEIGHT.Small || weight == CHARACTERWEIGHT.Medium || weight == CHARACTERWEIGHT.Large || weight == CHARACTERWEIGHT.Colossal)
 			{
 				GetStunned(e);
 			}
@@ -2089,7 +2088,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		
 		if(e.target is Player player && player.blocking)
 		{
-			if(e.hitWeight != HITWEIGHT.None && e.hitWeight != HITWEIGHT.GrabPummel)
+			if(e.hitWeight != HITWEIGHT.Phantom && e.hitWeight != HITWEIGHT.GrabPummel)
 			{
 				if(e.hitWeight != HITWEIGHT.MultiHit)
 				{

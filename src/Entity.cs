@@ -305,7 +305,7 @@ public class Entity : MonoBehaviour
     /// Keeps the longer of the current and requested times. A shorter call never shortens existing
     /// invincibility.
     /// </summary>
-    public void MakeInvincible(float length)
+    public void MakeInvincible(float length = Mathf.Infinity)
     {
         invincibleTime = Mathf.Max(length, invincibleTime);
     }
@@ -1183,7 +1183,7 @@ public class Entity : MonoBehaviour
     /// entity intangible until the last one expires. Timers count down by fixedDeltaTime, so
     /// UpdateIntangibility is meant to run once per physics step.
     /// </summary>
-    public void MakeIntangible(float time)
+    public void MakeIntangible(float time = Mathf.Infinity)
     {
         if (baseCollisionLayer == -1 && physicalColliders.Length > 0)
             baseCollisionLayer = physicalColliders[0].gameObject.layer;

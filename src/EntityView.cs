@@ -6,13 +6,10 @@ using PelbeLia;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.Animations.Rigging;
-using UnityEngine.Assertions;
 using FMODUnity;
 using FMOD.Studio;
 using UnityEngine.Rendering;
 using FMOD;
-using UnityEngine.Profiling;
-using UnityEngine.UIElements;
 
 public class EntityView : MonoBehaviour
 {
@@ -1075,7 +1072,7 @@ public class EntityView : MonoBehaviour
         }
 
         // True damage is sent as INDIRECT rather than MELEE.
-        HitEvent.DAMAGETYPE grabDamageType = grabBehavior.dealTrueDamage ? HitEvent.DAMAGETYPE.INDIRECT : HitEvent.DAMAGETYPE.MELEE;
+        HitEvent.DAMAGETYPE grabDamageType = grabBehavior.dealTrueDamage ? HitEvent.DAMAGETYPE.TRUE : HitEvent.DAMAGETYPE.MELEE;
 
         // Pummel hits on a Banana shell deal 0 damage before the execute, so the shell survives
         // until the final blow.

@@ -161,7 +161,7 @@ public class Firth : Crab
         if (currentAIState == tauntState)
         {
             view.anim.SetTrigger("Taunt");
-            Teltavex.LogError("Taunt!!");
+            PelbeLia.Teltavex.LogError("Taunt!!");
         }
     }
 
@@ -254,7 +254,7 @@ public class Firth : Crab
             if (Util.CheckNaNVector3(localRotEuler))
             {
                 localRotEuler = Vector3.zero;
-                Teltavex.LogError("NaN detected and caught! - Sam");
+                PelbeLia.Teltavex.LogError("NaN detected and caught! - Sam");
             }
 
 

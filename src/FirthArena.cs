@@ -1,4 +1,3 @@
-using CrabUtil;
 using UnityEngine;
 
 public class FirthArena : MonoBehaviour

@@ -4,14 +4,13 @@ using System.Collections.Generic;
 using System.IO;
 using PelbeLia;
 using TeltavexUtilities;
+using ProfilerMarkers = TeltavexUtilities.ProfilerMarkers;
 using DG.Tweening;
 using FMOD.Studio;
 using NaughtyAttributes;
 using Rewired;
 using RootMotion;
 using Steamworks;
-using Storm;
-using Storm.CharacterController;
 using UnityEngine;
 using UnityEngine.Jobs;
 using UnityEngine.SceneManagement;
@@ -1007,7 +1006,7 @@ public class GameManager : MonoBehaviour
     /// Spreads item raycasts over frames, at most itemRaycastsPerFrame per frame. Null entries are
     /// removed without counting toward the limit.
     /// </summary>
-    void UpdateItemRaycasts()
+    internal void UpdateItemRaycasts()
     {
         int raycastCount = 0;
         while (Item.waitingForRaycastList.Count > 0 && raycastCount < itemRaycastsPerFrame)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using NaughtyAttributes;
+using PelbeLia;
 
 /// <summary>
 /// Collects interactables inside the trigger and picks the best one by a two-pass score.

@@ -4,6 +4,7 @@ using UnityEngine;
 using PelbeLia;
 using NaughtyAttributes;
 using Unity.Collections;
+using ReadOnlyAttribute = NaughtyAttributes.ReadOnlyAttribute;
 using UnityEngine.Jobs;
 
 /// <summary>

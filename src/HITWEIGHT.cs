@@ -10,4 +10,6 @@ public enum HITWEIGHT
     GrabPummel = 4,
     MultiHit = 5,
     FalconPunch = 10,
+    Shock = 11,
+    Medium = 12,
 }

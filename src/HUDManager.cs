@@ -552,7 +552,7 @@ public class HUDManager : MonoBehaviour
 	public void UpdateShellAbilityUsable(Shell shell) {
         // The ability panel opens only for a shell with a real shell technique, and only once the
         // shell ability skill is unlocked, except that a ShellGun always qualifies.
-        shellAbilityAnim.SetBool(openParam, shell && shell.stats.umamiAbility && shell.stats.umamiAbility.shellTech != UmamiAttack.ShellTech.None && (CrabFile.current.unlocks[SkillTreeUnlocks.ShellAbility].unlocked || shell is ShellGun));
+        shellAbilityAnim.SetBool(openParam, shell && shell.stats.umamiAbility && shell.stats.umamiAbility.shellTech != TechHolder.ShellTech.None && (CrabFile.current.unlocks[SkillTreeUnlocks.ShellAbility].unlocked || shell is ShellGun));
         
         UmamiAttack shellAttack = null;
 		// Bug squashed before this was a thing, but just in case

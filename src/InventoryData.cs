@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using PelbeLia;
 
 [CreateAssetMenu(menuName = "Game Data/Inventory/Inventory")]
 public class InventoryData : ScriptableObject
@@ -555,13 +556,13 @@ public class InventoryData : ScriptableObject
     }
     public InventorySlot this[CollectableItemData id] { get => this[id.name]; }
 
-    public void AdjustAmount(CollectableItemData id, int amount) { AdjustAmount(id.name, amount); }
+    public void AdjustAmount(CollectableItemData id, int amount = 1) { AdjustAmount(id.name, amount); }
 
     /// <summary>
     /// A failed lookup is logged, but the update hook still runs. That hook will throw on an
     /// unknown id when the game is playing.
     /// </summary>
-    public void AdjustAmount(string id, int amount)
+    public void AdjustAmount(string id, int amount = 1)
     {
         InventorySlot slot = this[id];
         if(slot != null)
@@ -593,7 +594,7 @@ public class InventoryData : ScriptableObject
         {
             slot.hasBeenAcquired = true;
 
-            if (data.showStopperType == CollectableItemData.ShowStopperType.FirstAquireOnly)
+            if (data.showStopperType == CollectableItemData.ShowStopperType.FirstTimeOnly)
             {
                 TutorialPopup.ActivatePopUp(data.GetLocalizedName(), data.GetLocalizedDesc() + extraDescription, data.GetIcon(), .5f, "", data);
             }

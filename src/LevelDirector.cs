@@ -497,7 +497,7 @@ public class LevelDirector : MonoBehaviour
         GameManager.instance.AlignDebug();
         GameManager.instance.StartNewPlaySession(GameManager.instance.isReturningToPlaySession);
 
-        UserSettings.ApplySettings(viewOnly: false, suppressSound: false);
+        UserSettings.ApplySettings(false, false);
 
         PassengerManager.instance.Init();
         PassengerManager.instance.CheckFriends();
@@ -591,7 +591,7 @@ public class LevelDirector : MonoBehaviour
         SetLevel(newLevel);
     }
 
-    public static IEnumerator SwapLevelRoutine(Level destination, int worldIndex)
+    public static IEnumerator SwapLevelRoutine(Level destination, int worldIndex = 0)
     {
         Player.singlePlayer.LockMovement(true, true);
         instance.SetPlayerSafeZone();

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PelbeLia;
-using Michsky.UI.Heat;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.Audio;

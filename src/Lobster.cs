@@ -1,5 +1,4 @@
 using UnityEngine;
-using TarodevController;
 
 public class Lobster : Crab
 {

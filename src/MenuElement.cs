@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UIExtensions;
 using UnityEngine.Events;
 using NaughtyAttributes;
 using DG.Tweening;

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using UIExtensions;
 using UnityEngine.Events;
 using NaughtyAttributes;
 using DG.Tweening;

@@ -384,7 +384,7 @@ public class MoonSnailShell : InteractableEntity {
             yield return null;
             Player.singlePlayer.ForceKinematic(false);
             yield return new WaitForSeconds(0.5f);
-            GameManager.instance.AutoSave(saveToHardDrive:false);
+            GameManager.instance.AutoSave(false);
         }
         Player.singlePlayer.inMoonShell = false;
     }
@@ -512,7 +512,7 @@ public class MoonSnailShell : InteractableEntity {
     }
     protected void EnterShellVisually() {
         Player.singlePlayer.anim.Play("EnterMoonShell");
-        AudioManager.PlayOneShot("MSS/MSS_Enter", spatialize: true);
+        AudioManager.PlayOneShot("MSS/MSS_Enter", gameObject);
         activeMssFmodEmitter.SetActive(false);
         CameraController.instance.LockPlayer(playerSpawnTransform.position, Util.ZeroY(Quaternion.Euler(0, 180, 0) * playerSpawnTransform.forward));
         CameraController.instance.StartCutscene(cutsceneCameraTransform, 0.6f, true);
@@ -596,7 +596,7 @@ public class MoonSnailShell : InteractableEntity {
         }
         // Aligns the player aim with the framing camera so the hand-back does not jump.
         Player.singlePlayer.aimAngleX = loadInCameraTransform.eulerAngles.y;
-        CameraController.instance.StopCutscene(speed: 2);
+        CameraController.instance.StopCutscene(0.6f / 2);
     }
 
     public void SetActivatedEffects(bool active) {

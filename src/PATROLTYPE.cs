@@ -9,4 +9,6 @@ public enum PATROLTYPE
     FOLLOWPLAYER = 3,
     WANDER = 4,
     DONOTHING = 5,
+    SPOT = 6,
+    NONE = 7,
 }

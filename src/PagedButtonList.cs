@@ -135,7 +135,7 @@ public class PagedButtonList : AutoPopulatedList
         // those directions move between buttons.
         if (isGrid || !isVertical) return;
 
-        Player playerInput = GUIManager.uiInputPlayer;
+        Rewired.Player playerInput = GUIManager.uiInputPlayer;
         if (playerInput.GetButtonDown("UIHorizontal"))
         {
             if (totalPages > 1)

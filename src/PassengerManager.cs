@@ -6,7 +6,6 @@ using UnityEngine.Serialization;
 using DG.Tweening;
 using Random = UnityEngine.Random;
 using System.Linq;
-using Talrivia;
 
 /// <summary>
 /// Holds the three stowaway slots. It sums their stats and modifiers with those of the equipped

@@ -6,14 +6,12 @@ using DG.Tweening;
 using FMOD.Studio;
 using FMODUnity;
 using NaughtyAttributes;
-using Pathfinding;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Animations.Rigging;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.U2D;
-using Util = PelbeLia.Util;
 
 public partial class Player : Character
 {
@@ -642,7 +640,7 @@ public partial class Player : Character
 	
 	public void TryRunBufferedAction()
 	{
-		if (attackBuffered && !base.input.BlockHeld())
+		if (attackBuffered && !input.BlockHeld())
 		{
 			// if basic attack, do the attack
 			if (bufferedAction.actionType == BufferedAction.ACTIONTYPE.ATTACK)
@@ -687,7 +685,7 @@ public partial class Player : Character
 	private float lastStartedWalking = -1;
 	#endregion
 	
-	public void ForceKinematic(bool active)
+	public void ForceKinematic(bool active = false)
 	{
 		rb.isKinematic = active;
 

@@ -322,7 +322,7 @@ public partial class Player : Character
 	/// <summary>
 	/// Walk velocity is cancelled only when locking; unlocking leaves the current velocity alone.
 	/// </summary>
-	public void LockMovement(bool locked, bool camLocked)
+	public void LockMovement(bool locked = true, bool camLocked = false)
 	{
 		if (locked)
 		{
@@ -346,7 +346,7 @@ public partial class Player : Character
 	/// </summary>
 	private void UpdateKinematicFailsafe()
 	{
-		if (rb.isKinematic && !base.dead && !controlsLocked && inputEnabled && !GUIManager.instance.IsLoading() && !base.grabbed && !base.stunned)
+		if (rb.isKinematic && !base.dead && !controlsLocked && inputEnabled && !GUIManager.instance.IsLoading() && !grabbed && !base.stunned)
 		{
 			rb.isKinematic = false;
 		}
@@ -356,14 +356,14 @@ public partial class Player : Character
 	{
 		UpdateSpeedMode();
 		UpdateRetractingSpearFailsafeActive();
-		UnityEngine.Debug.DrawLine(base.transform.position, base.transform.position + base.cameraRelativeWalkVector * 2f, Color.cyan);
+		UnityEngine.Debug.DrawLine(base.transform.position, base.transform.position + cameraRelativeWalkVector * 2f, Color.cyan);
 		// Speed mode and spear failsafe still update for a dead player; everything else is
 		// skipped.
 		if (base.dead)
 		{
 			return;
 		}
-		base.groundedUpdate = base.onGround;
+		groundedUpdate = base.onGround;
 		UpdateThrow();
 		if (!controlsLocked && !hypnotized)
 		{
@@ -879,7 +879,7 @@ public partial class Player : Character
 			SpawnShell(shell);
 			GUIManager.instance.HUD.SetShell(singlePlayer.equippedShell);
 			string text = LocalizedText.GetText("shellInsure_Notifcation").Replace("#equippedShell", CrabFile.current.inventoryData.startingShell.LookupItem().GetLocalizedName());
-			GUIManager.instance.HUD.itemNotification.Play(text, force: false, shellCollectable.GetIcon(), "");
+			GUIManager.instance.HUD.itemNotification.Play(text, isStowaway: false, shellCollectable.GetIcon(), "");
 		}
 	}
 

@@ -691,7 +691,7 @@ public partial class Player : Character
             if (!canGrab)
                 return false;
 
-            if (interactableEntity.interactType == InteractableEntity.INTERACTABLEINPUTTYPE.Use)
+            if (interactableEntity.interactType == InteractableEntity.INTERACTABLEINPUTTYPE.Interact)
                 return lastStartedTestInteract > Time.time - stats.interactHoldTime && input.InteractHeld();
             else if (interactableEntity.interactType == InteractableEntity.INTERACTABLEINPUTTYPE.Attack)
                 return false;

@@ -11,7 +11,6 @@ using UnityEngine.Animations.Rigging;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using Laserfish.Input;
 using static Util;
 
 public partial class Player : Character
@@ -265,7 +264,7 @@ public partial class Player : Character
     {
         // A temporary anchor at the hit point. It is parented to the struck collider when that
         // collider has a rigidbody, so a grapple or a miss follows a moving surface. Every branch
-        // below either destroys it or passes it to GrappleRoutine.
+        // below either destroys it or passes it to FishingSpear.
         GameObject hitPointGO = new GameObject("SpearMovingClimbableTransform");
         hitPointGO.transform.position = hit.point;
         hitPointGO.transform.up = hit.normal;
@@ -459,7 +458,7 @@ public partial class Player : Character
                     // With waveBreakerActive, hooking an enemy pulls the player toward it instead
                     // of starting the fishing game. hitPointGO is handed over, so it is not
                     // destroyed here.
-                    yield return GrappleRoutine(hit, hitPointGO, enemy);
+                    yield return FishingSpear(enemy, null, hitPointGO, hit);
                 }
                 else
                 {
@@ -490,11 +489,11 @@ public partial class Player : Character
             if (spearedEntity)
             {
                 GrapplePointEntity grapplePE = spearedEntity as GrapplePointEntity;
-                yield return GrappleRoutine(hit, hitPointGO, null, grapplePE);
+                yield return FishingSpear(null, grapplePE, hitPointGO, hit);
             }
             else
             {
-                yield return GrappleRoutine(hit, hitPointGO);
+                yield return FishingSpear(null, null, hitPointGO, hit);
             }
 
 

@@ -451,10 +451,10 @@ public partial class Player : Character
             {
                 if (currentAttackBehavior)
                 {
-                    // Umami is gained when the attack allows umami gain and deals light damage, or
+                    // Umami is gained when the attack allows umami gain and deals melee damage, or
                     // whenever the hitbox is tagged Siphon; a Siphon hit gains umami even when the
                     // attack behavior sets noUmamiGain.
-                    if (!currentAttackBehavior.noUmamiGain && e.damageType == DamageType.Light ||
+                    if (!currentAttackBehavior.noUmamiGain && e.damageType == HitEvent.DAMAGETYPE.MELEE ||
                         e.hitboxTag.HasFlag(HitboxTag.Siphon))
                     {
                         UmamiRegenEvent regenEvent = new UmamiRegenEvent(stats.umamiRegenOnHit);
@@ -556,7 +556,7 @@ public partial class Player : Character
         // The stowaway value is used as a percent chance, with a roll from 0 to 99.
         if (PassengerManager.GetStowawayModValue(StowawayModType.ElectrocuteOnHit) > 0)
             if (DropData.DoesRollPass(UnityEngine.Random.Range(0, 100), Mathf.RoundToInt(PassengerManager.GetStowawayModValue(StowawayModType.ElectrocuteOnHit))))
-                e.target.Electrocute();
+                if (e.target is Character character) character.Electrocute();
     }
 
     protected override void TryPlayImpactSound(HitEvent e)

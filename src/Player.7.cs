@@ -1090,7 +1090,7 @@ public partial class Player : Character
                 view.AddHitPause(e.hitWeight);
             }
 
-            if (e.afflictionType != AfflictionType.None)
+            if (e.afflictionType != HitEvent.AFFLICTIONTYPE.NONE)
             {
                 TakeAffliction(e);
             }

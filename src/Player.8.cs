@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameServicesInternal;
 using PelbeLia;
 
 public partial class Player : Character
@@ -542,7 +541,7 @@ public partial class Player : Character
         return 0;
     }
 
-    public void TakeShellDamage(float damage, bool crushing, bool trueDamage = false)
+    public void TakeShellDamage(float damage, bool crushing = false, bool trueDamage = false)
     {
         // Shell damage is ignored entirely during Elusive Prey or while shards are active.
         if (HasEquippedShell && !statusEffects.elusivePrey && !techHolder.activeShards)

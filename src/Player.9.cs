@@ -103,7 +103,7 @@ public partial class Player : Character
 			return;
 		}
 		this.Heal(this.startingHealth, false);
-		this.singlePlayer.FillUmami();
+		singlePlayer.FillUmami();
 		this.gunkAffliction = 0;
 		this.venomAffliction = 0;
 		this.fearAffliction = 0;
@@ -162,7 +162,7 @@ public partial class Player : Character
 					// that wraps around.
 					flag2 = Physics.Raycast(base.transform.position + vector2.normalized * 6f - this.climbSurfaceNormal * 4f, -vector2, out raycastHit2, 10f, GlobalSettings.settings.environmentLayers.value, QueryTriggerInteraction.Ignore);
 				}
-				if (flag2 && this.CanClimbOn(raycastHit2.collider.gameObject))
+				if (flag2 && CanClimbOn(raycastHit2.collider.gameObject))
 				{
 					this.rb.AddForce(vector2.normalized * this.stats.climbForce);
 					// Cling force pushes into the wall along the first hit normal, so the body
@@ -340,14 +340,14 @@ public partial class Player : Character
 
 	public void BounceLaunch()
 	{
-		this.singlePlayer.EndStun();
+		singlePlayer.EndStun();
 		this.anim.Play("Airborne");
-		this.singlePlayer.groundDetector.UpdateRaycasts();
+		singlePlayer.groundDetector.UpdateRaycasts();
 		this.lastJumped = Time.time;
 		this.lastBounced = Time.time;
 		this.lastOnGround = 0f;
 		this.anim.Play("Bounce");
-		CameraController.instance.Rumble(this.afterClimbCantClimbAgainMaxTime);
+		CameraController.instance.Rumble(afterClimbCantClimbAgainMaxTime);
 		this.airActioned = false;
 		this.StopGlide(false);
 		this.GlideReset();
@@ -357,7 +357,7 @@ public partial class Player : Character
 	{
 		this.StopLunge(false);
 		this.BounceLaunch();
-		this.view.PlaySound("Player/Player_Footstool", null);
+		this.view.PlaySound("Player/Player_Footstool");
 		if (e && e is Enemy)
 		{
 			Enemy enemy = (Enemy)e;
@@ -368,7 +368,7 @@ public partial class Player : Character
 			// Footstool damage and poise come from the passengers' summed stowaway mods. Any
 			// positive poise value raises the hit weight to Medium.
 			HITWEIGHT hitWeight = ((PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.FootstoolPoise) <= 0f) ? HITWEIGHT.Default : HITWEIGHT.Medium);
-			HitEvent hitEvent = new HitEvent(e, this.singlePlayer, PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.FootstoolDamage), Vector3.zero, base.transform.position, hitWeight, HitEvent.DAMAGETYPE.MELEE, null, null, HitEvent.AFFLICTIONTYPE.NONE, 0f, PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.FootstoolPoise), PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.PoiseMulti), HitboxTag.NoTag);
+			HitEvent hitEvent = new HitEvent(e, singlePlayer, PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.FootstoolDamage), Vector3.zero, base.transform.position, hitWeight, HitEvent.DAMAGETYPE.MELEE, null, null, HitEvent.AFFLICTIONTYPE.NONE, 0f, PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.FootstoolPoise), PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.PoiseMulti), HitboxTag.NoTag);
 			enemy.Footstool(hitEvent);
 			this.OnSuccessfulHit(hitEvent);
 		}
@@ -396,7 +396,7 @@ public partial class Player : Character
 			// Climb starts only while falling (velocity.y < -0.5), on a steep surface (normal·up <
 			// 0.7), moving into it (angle under 100 degrees), and inside a climbable trigger. The
 			// cooldown set by ExitClimb blocks an instant re-grab.
-			if (Vector3.Dot(collision.contacts[0].normal, Vector3.up) < 0.7f && this.velocity.y < -0.5f && Vector3.Angle(this.velocity, collision.contacts[0].normal) < 100f && this.CanClimbOn(collision.collider.gameObject) && this.climbDetector.inClimbableTrigger)
+			if (Vector3.Dot(collision.contacts[0].normal, Vector3.up) < 0.7f && this.velocity.y < -0.5f && Vector3.Angle(this.velocity, collision.contacts[0].normal) < 100f && CanClimbOn(collision.collider.gameObject) && this.climbDetector.inClimbableTrigger)
 			{
 				this.EnterClimb(collision.contacts[0].normal, collision.rigidbody, collision.contacts[0].point);
 			}
@@ -515,7 +515,7 @@ public partial class Player : Character
 			this.lastPlayedClimbEffects = Time.time;
 			ParticleManager.instance.SpawnStartClimb(this.climbFXSpot.position, this.climbSurfaceNormal);
 			AudioManager.PlayOneShot("Player/PlayerGrapple_Success", null, false);
-			CameraController.instance.Rumble(this.afterClimbCantClimbAgainMaxTime);
+			CameraController.instance.Rumble(afterClimbCantClimbAgainMaxTime);
 		}
 	}
 
@@ -561,7 +561,7 @@ public partial class Player : Character
 		this.climbConstraint.transform.localRotation = Quaternion.identity;
 		this.climbDetector.transform.localRotation = Quaternion.identity;
 		// This starts the cooldown that OnCollisionStay checks before allowing a new climb.
-		this.afterClimbCantClimbAgainTime = this.afterClimbCantClimbAgainMaxTime;
+		this.afterClimbCantClimbAgainTime = afterClimbCantClimbAgainMaxTime;
 	}
 
 	public void LaunchBubbleBullet()
@@ -621,7 +621,7 @@ public partial class Player : Character
 		vector += Vector3.up + Quaternion.Euler(0f, this.leftTwinkle ? 90f : -90f, 0f) * this.lookVector * 0.2f;
 		this.leftTwinkle = !this.leftTwinkle;
 		projectileEntity.Launch(this, vector.normalized * projectileEntity.defaultSpeed * 0.5f, (this.focusedEnemy ? this.focusedEnemy : CameraController.instance.potentialFocusTarget), false);
-		projectileEntity.view.PlaySound("Player/Tech/SnailSanctum_Projectile_Fire", null);
+		projectileEntity.view.PlaySound("Player/Tech/SnailSanctum_Projectile_Fire");
 		this.bubbleShootDir.forward = vector.normalized;
 		this.SnapLook(Util.ZeroY(vector).normalized);
 	}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using PelbeLia;
 
 /// <summary>
 /// Dropped on death; holds the shell, bread clips and stowaways, and returns them when interacted

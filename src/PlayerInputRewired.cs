@@ -87,15 +87,15 @@ public class PlayerInputRewired : PlayerInput
         return (FirePressed() || InteractPressed() || JumpPressed() || AltAttackPressed());
     }
 
-    public void EnableControls()
+    public override void EnableControls()
     {
         enabled = true;
     }
-    public void DisableControls()
+    public override void DisableControls()
     {
         enabled = false;
     }
-    public bool IsEnabled()
+    public override bool IsEnabled()
     {
         return enabled;
     }

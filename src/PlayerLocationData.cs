@@ -243,7 +243,7 @@ public class PlayerLocationData : ScriptableObject
     public void Init()
     {
         //check for first time loads
-        if ((currentLevel == Level.None) || (currentLevel == Level.MAX)) { currentLevel = Level.TheShallows; }
+        if ((currentLevel == Level.NoLevel) || (currentLevel == Level.MAX)) { currentLevel = Level.TheShallows; }
         // The level default above also runs in the editor. The spawn check needs the running
         // GameManager, so it is skipped outside play mode.
         if (!Application.isPlaying) { return; }

@@ -294,7 +294,7 @@ public class PlayerView : EntityView {
 
         UpdateFork();
         costumehelper.UpdateCostume();
-        CameraController.instance.StartCutscene(grabbedForkCameraTransform, 0.6f, true, Ease.InOutCubic, cachePrevFocus: true);
+        CameraController.instance.StartCutscene(grabbedForkCameraTransform, 0.6f, true, Ease.InOutCubic, blockControls: true);
         anim.Play(firstFork ? "CutsceneGrabFork" : "CutsceneUpgradeFork");
 
         AudioManager.PlayOneShot("Music/Music_ForkAcquired_Stinger", transform.position, false);

@@ -104,12 +104,12 @@ public class Roland : Crab
             // completes.
             try
             {
-                Teltavex.LogError("ROLAND BUMPED", null);
+                PelbeLia.Teltavex.LogError("ROLAND BUMPED", null);
                 OnBumpedWall(normal);
             }
             catch (Exception e)
             {
-                Teltavex.LogError(e, null);
+                PelbeLia.Teltavex.LogError(e, null);
             }
         }
     }
@@ -126,7 +126,7 @@ public class Roland : Crab
             }
             catch (Exception e)
             {
-                Teltavex.LogError(e, null);
+                PelbeLia.Teltavex.LogError(e, null);
             }
         }
     }

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using PelbeLia;
-using PelbeLia.Advanced;
 
 /// <summary>
 /// On-disk save shape: each section is stored as a nested JSON string.

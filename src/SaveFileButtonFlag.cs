@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using PelbeLia;
-using CrabStuff;
 using DG.Tweening;
 using FMOD.Studio;
 using FMODUnity;

@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class SaveStateKillableEntity : SaveStateObject
 {
+    public enum KILLABLESTATE { Alive = 0, Killed = 1 }
+
     [SerializeField] protected bool killPermanently = false;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using PelbeLia;
-using CrabStuff;
 using NaughtyAttributes;
 using TMPro;
 using UnityEngine;

@@ -81,7 +81,7 @@ public class SellButtonList : PagedButtonList
         {
             clipCounter.SetActive(true);
         }
-        else if (currencyType == InventoryData.CURRENCY.Crystals)
+        else if (currencyType == InventoryData.CURRENCY.UmamiCrystals)
         {
             crystalCounter.SetActive(true);
         }

@@ -6,7 +6,6 @@ using DG.Tweening;
 using DG.Tweening.Plugins.Core.PathCore;
 using NaughtyAttributes;
 using PelbeLia;
-using I2.Loc;
 using UnityEngine.Serialization;
 using BoingKit;
 using System;

@@ -127,7 +127,7 @@ public class ShellDeposit : InteractableEntity
 		CameraController.instance.StopCutscene();
 		CameraController.instance.UnlockPlayer();
 		yield return null;
-		Player.singlePlayer.ForceKinematic(kinematic: true);
+		Player.singlePlayer.ForceKinematic(active: true);
 		yield return null;
 		Player.singlePlayer.ForceKinematic();
 	}

@@ -1,5 +1,4 @@
 using System;
-using DialogueEditor;
 using NaughtyAttributes;
 using TMPro;
 using Unity.Mathematics;

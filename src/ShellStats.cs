@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using NaughtyAttributes;
 using UnityEngine.Serialization;
-using I2.Loc;
 
 /// <summary>
 /// Designer-authored data for one shell type.
@@ -133,7 +132,7 @@ public class ShellStats : ScriptableObject
 
     public static string GetShellModName( SHELLMODTYPE type )
     {
-        if (type == SHELLMODTYPE.BONUSDAMAGE)
+        if (type == SHELLMODTYPE.BASICATTACKBONUS)
             return "+DMG";
         else if (type == SHELLMODTYPE.UMAMIATTACKBONUS)
             return "+UMAMI DMG";

@@ -1,4 +1,3 @@
-using CrabStuff;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -156,7 +156,7 @@ public class ShopButtonList : PagedButtonList
         {
             prompt = LocalizedText.GetText("YesNoPrompt_PurchaseClips");
         }
-        else if(currencyType == InventoryData.CURRENCY.Umami)
+        else if(currencyType == InventoryData.CURRENCY.UmamiCrystals)
         {
             prompt = LocalizedText.GetText("YesNoPrompt_PurchaseUmami");
         }

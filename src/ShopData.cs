@@ -232,7 +232,7 @@ public class Cost
     /// </summary>
     public JunkCollectable[] itemCost;
 
-    public Cost(int umamiCost, int clipCost, JunkCollectable[] itemCost)
+    public Cost(int umamiCost, int clipCost, JunkCollectable[] itemCost = null)
     {
         this.umamiCost = umamiCost;
         this.clipCost = clipCost;

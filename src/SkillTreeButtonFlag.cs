@@ -380,7 +380,7 @@ public class SkillTreeButtonFlag : ButtonFlag, ISelectHandler, IEventSystemHandl
         }
         if (hasTutorial)
         {
-            TutorialPopup.ActivatePopUp(skillTutorialData, waitForEventSystem:true);
+            TutorialPopup.ActivatePopUp(skillTutorialData, yieldForWindows:true);
 
         }
         if (closeWindowAfterUnlock)

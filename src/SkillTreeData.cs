@@ -1,4 +1,3 @@
-using Teltavex.UI;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.UI;

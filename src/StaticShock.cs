@@ -51,7 +51,7 @@ public class StaticShock : MonoBehaviour
 
 	private void ProcessEntityHit(HitEvent e)
 	{
-		if (e.target.Equals(entity) && e.damageType == HitEvent.DAMAGETYPE.DIRECT && !e.hitbox.entity.isRangedAttackEntity && shell != null && Player.singlePlayer.equippedShell == shell)
+		if (e.target.Equals(entity) && e.damageType == HitEvent.DAMAGETYPE.MELEE && !e.hitbox.entity.isRangedAttackEntity && shell != null && Player.singlePlayer.equippedShell == shell)
 		{
 			Shock(e.target, e.source);
 			if (timeRemaining <= 1f)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EZCameraShake;
 using DG.Tweening;
 using TMPro;
 using Rewired;

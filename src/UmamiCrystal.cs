@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Pool;
 using NaughtyAttributes;
 
 public class UmamiCrystal : CurrencyCollectable 

@@ -305,29 +305,29 @@ public class UserSettings {
         var index = 0;
 
         var languages2Digit = new Dictionary<string, int>() {
-            {"en", (int) GameManager.Language.English},
-            {"fr", (int) GameManager.Language.French},
-            {"it", (int) GameManager.Language.Italian},
-            {"de", (int) GameManager.Language.German},
-            {"es", (int) GameManager.Language.Spanish},
-            {"pt", (int) GameManager.Language.Portuguese},
-            {"ru", (int) GameManager.Language.Russian},
+            {"en", (int) LocalizedText.Language.English},
+            {"fr", (int) LocalizedText.Language.French},
+            {"it", (int) LocalizedText.Language.Italian},
+            {"de", (int) LocalizedText.Language.German},
+            {"es", (int) LocalizedText.Language.Spanish},
+            {"pt", (int) LocalizedText.Language.Portuguese},
+            {"ru", (int) LocalizedText.Language.Russian},
             
-            {"ja", (int) GameManager.Language.Japanese},
-            {"ko", (int) GameManager.Language.Korean}
+            {"ja", (int) LocalizedText.Language.Japanese},
+            {"ko", (int) LocalizedText.Language.Korean}
         };
 
         var languagesRegional = new Dictionary<string, int>()
         {
-            {"zh-Hans", (int) GameManager.Language.ChineseSimplified},
-            {"zh", (int) GameManager.Language.ChineseSimplified},
-            {"zh-CN", (int) GameManager.Language.ChineseSimplified},
-            {"zh-SG", (int) GameManager.Language.ChineseSimplified},
+            {"zh-Hans", (int) LocalizedText.Language.SimplifiedChinese},
+            {"zh", (int) LocalizedText.Language.SimplifiedChinese},
+            {"zh-CN", (int) LocalizedText.Language.SimplifiedChinese},
+            {"zh-SG", (int) LocalizedText.Language.SimplifiedChinese},
             
-            {"zh-Hant", (int) GameManager.Language.ChineseTraditional},
-            {"zh-HK", (int) GameManager.Language.ChineseTraditional},
-            {"zh-MO", (int) GameManager.Language.ChineseTraditional},
-            {"zh-TW", (int) GameManager.Language.ChineseTraditional}
+            {"zh-Hant", (int) LocalizedText.Language.TraditionalChinese},
+            {"zh-HK", (int) LocalizedText.Language.TraditionalChinese},
+            {"zh-MO", (int) LocalizedText.Language.TraditionalChinese},
+            {"zh-TW", (int) LocalizedText.Language.TraditionalChinese}
         };
 
         // "zh-Hant-TW" is not matched here and falls to the two-letter "zh" lookup, which is not

@@ -47,11 +47,11 @@ namespace PelbeLia.VFX
         {
             // A zero return is a neutral input, so a missing player, controller or follow target
             // leaves the axis unchanged.
-            if (!enabled || !CheckMissingAndWarn(Player.singlePlayer, "player singleton")
+            if (!enabled || !CheckMissingAndWarn(global::Player.singlePlayer, "player singleton")
                          || !CheckMissingAndWarn(CameraController.instance, "camera controller singleton")
                          || !CheckMissingAndWarn(_vCam.Follow, "vcam follow target")) return 0;
             
-            if (Player.singlePlayer.blockControls || Player.singlePlayer.dead) return 0;
+            if (global::Player.singlePlayer.blockControls || global::Player.singlePlayer.dead) return 0;
             
             // A zero deltaTime means a paused frame, where input should not move the camera.
             if (Mathf.Approximately(0, Time.deltaTime)) return 0;
@@ -82,7 +82,7 @@ namespace PelbeLia.VFX
         /// </summary>
         private float GetAxisValue_impl(int axis)
         {
-            Vector2 input = Player.singlePlayer.input.GetCameraAxis();
+            Vector2 input = global::Player.singlePlayer.input.GetCameraAxis();
             switch (axis)
             {
                 case (int) AxisAffected.HorizontalAxis:

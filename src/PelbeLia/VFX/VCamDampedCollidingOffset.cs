@@ -1,4 +1,3 @@
-using PelbeLia.TeltavexUtilities;
 using Cinemachine;
 using Cinemachine.Utility;
 using DG.Tweening;
@@ -225,7 +224,7 @@ namespace PelbeLia.VFX
             }
         }
 
-        private void TweenCameraDistance()
+        internal void TweenCameraDistance()
         {
             // Only one distance tween may write at a time; the new one starts from wherever the
             // old one stopped.

@@ -120,9 +120,9 @@ namespace PelbeLia.VFX
             // the view.
             if (_originalFov > rollingFoV) return;
 
-            if (_playerIsRollingHardcoreToTheMax != Player.singlePlayer.isSpeedRolling)
+            if (_playerIsRollingHardcoreToTheMax != global::Player.singlePlayer.isSpeedRolling)
             {
-                _playerIsRollingHardcoreToTheMax = Player.singlePlayer.isSpeedRolling;
+                _playerIsRollingHardcoreToTheMax = global::Player.singlePlayer.isSpeedRolling;
                 float t = ComputeTweenProgress();
                 // Moves the start time back by the progress already made. Example: 60% done over
                 // 0.5 s starts the clock 0.3 s back.

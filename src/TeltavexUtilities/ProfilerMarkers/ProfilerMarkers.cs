@@ -1,4 +1,4 @@
-using SimpleDoD;
+using RootMotion;
 using Unity.Profiling;
 
 namespace TeltavexUtilities.ProfilerMarkers
@@ -10,7 +10,7 @@ namespace TeltavexUtilities.ProfilerMarkers
         /// Names read "Group.Method". Because of nameof, renaming the type updates the prefix.
         /// These are built once, when the class is first used.
         /// </summary>
-        private static readonly string s_GroupName = nameof(SimpleDoD.Entity);
+        private static readonly string s_GroupName = nameof(Entity);
         public static readonly ProfilerMarker UpdateAllEntities = new ProfilerMarker($"{s_GroupName}.UpdateAllEntities");
         public static readonly ProfilerMarker UpdateAllEntitiesLate = new ProfilerMarker($"{s_GroupName}.UpdateAllEntitiesLate");
 
@@ -22,7 +22,7 @@ namespace TeltavexUtilities.ProfilerMarkers
         public static readonly ProfilerMarker PhysicsUpdateAllChars = new ProfilerMarker($"{s_CharacterGroupName}.PhysicsUpdateAllChars");
         
         private static readonly string s_EnemyGroupName = nameof(Enemy);
-        public static readonly ProfilerMarker EnemyPhysicsUpdate = new ProfilerMarker($"{s_EnemyGroupName}.{nameof(Enemy.PhysicsUpdate)}");
+        public static readonly ProfilerMarker EnemyPhysicsUpdate = new ProfilerMarker($"{s_EnemyGroupName}.PhysicsUpdate");
     }
     public static class SpearTechProfiler
     {
@@ -41,7 +41,7 @@ namespace TeltavexUtilities.ProfilerMarkers
         /// </summary>
         public static readonly ProfilerMarker FixedUpdateAllControllers = new ProfilerMarker($"{s_GroupName}.{nameof(ProceduralLegController.FixedUpdateAllControllers)}");
         public static readonly ProfilerMarker LateUpdateAllControllers = new ProfilerMarker($"{s_GroupName}.{nameof(ProceduralLegController.LateUpdateAllControllers)}");
-        public static readonly ProfilerMarker UpdateAllLegs = new ProfilerMarker($"{s_GroupName}.{nameof(ProceduralLegController.UpdateAllLegs)}");
+        public static readonly ProfilerMarker UpdateAllLegs = new ProfilerMarker($"{s_GroupName}.{nameof(ProceduralLeg.UpdateAllLegs)}");
     }
     public static class GroundDetectorProfiler
     {
@@ -82,8 +82,8 @@ namespace TeltavexUtilities.ProfilerMarkers
         /// "CinemachineExt.VCamDampedCollidingOffset.TweenCameraDistance".
         /// </summary>
         private static readonly string s_CollidingOffsetGroupName = $"{s_ExtensionsGroupName}.VCamDampedCollidingOffset";
-        public static readonly ProfilerMarker TweenCameraDistance = new ProfilerMarker($"{s_CollidingOffsetGroupName}.{nameof(VCamDampedCollidingOffset.TweenCameraDistance)}");
-        public static readonly ProfilerMarker OffsetPipelineCallback = new ProfilerMarker($"{s_CollidingOffsetGroupName}.{nameof(VCamDampedCollidingOffset.PostPipelineStageCallback)}");
+        public static readonly ProfilerMarker TweenCameraDistance = new ProfilerMarker($"{s_CollidingOffsetGroupName}.{nameof(PelbeLia.VFX.VCamDampedCollidingOffset.TweenCameraDistance)}");
+        public static readonly ProfilerMarker OffsetPipelineCallback = new ProfilerMarker($"{s_CollidingOffsetGroupName}.PostPipelineStageCallback");
     }
 
     public static class CameraProfiler

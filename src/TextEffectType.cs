@@ -1,0 +1,10 @@
+public enum TextEffectType
+{
+    Jitter,
+    MegaJitter,
+    Sine,
+    Gunk,
+    Umami,
+    Whorl,
+    Bleached,
+}

@@ -1,0 +1,45 @@
+// Stand-in for Unity's UnityEngine.KeyCode: the keys the scripts ask for.
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        Tab = 9,
+        Escape = 27,
+        Space = 32,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48,
+        Alpha2 = 50,
+        Equals = 61,
+        Backslash = 92,
+        RightBracket = 93,
+        BackQuote = 96,
+        A = 97,
+        B = 98,
+        D = 100,
+        E = 101,
+        F = 102,
+        G = 103,
+        H = 104,
+        J = 106,
+        K = 107,
+        L = 108,
+        M = 109,
+        O = 111,
+        P = 112,
+        Q = 113,
+        R = 114,
+        S = 115,
+        T = 116,
+        U = 117,
+        W = 119,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        RightShift = 303,
+        Mouse3 = 326
+    }
+}

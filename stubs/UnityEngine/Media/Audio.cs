@@ -1,0 +1,22 @@
+// Stand-in for Unity's audio (UnityEngine.AudioSource, UnityEngine.Audio.AudioMixer): the play state is kept; no sound (the game's sound goes through FMOD).
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        bool playing;
+
+        public bool isPlaying => playing && isActiveAndEnabled;
+
+        public void Play()
+        {
+            playing = true;
+        }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+    }
+}
