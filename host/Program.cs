@@ -44,7 +44,7 @@ public static class Program
     }
 
     // The boot scene: Pretitle and RestartGameManager, whose prefabs hold the GameManager and the GUIManager.
-    static void Boot()
+    public static void Boot()
     {
         var gameManagerPrefab = new GameObject("GameManager");
         EngineLoop.MakePrefab(gameManagerPrefab);
@@ -61,11 +61,13 @@ public static class Program
         gui.HUD = Child<HUDManager>(uiManagerPrefab, "HUD");
         gui.dialogue = Child<DialogueManager>(uiManagerPrefab, "Dialogue");
         SetField(gui.dialogue, "inkJSONAsset", Resources.Load<TextAsset>("Dialogue/MainStory"));
-        gui.blackFadeLoader = Child<LoadingScreen>(uiManagerPrefab, "BlackFadeLoader");
-        gui.blackFadeLoaderText = Child<LoadingScreen>(uiManagerPrefab, "BlackFadeLoaderText");
-        gui.blackFadeLoaderIllustrated = Child<LoadingScreen>(uiManagerPrefab, "BlackFadeLoaderIllustrated");
-        gui.windowContainer = new GameObject("Windows").transform;
-        gui.windowContainer.SetParent(uiManagerPrefab.transform, false);
+        gui.blackFadeLoader = Loader(uiManagerPrefab, "BlackFadeLoader");
+        gui.blackFadeLoaderText = Loader(uiManagerPrefab, "BlackFadeLoaderText");
+        gui.blackFadeLoaderIllustrated = Loader(uiManagerPrefab, "BlackFadeLoaderIllustrated");
+        gui.windowContainer = Child(uiManagerPrefab, "Windows").transform;
+        foreach (Transform part in uiManagerPrefab.transform) Fill(part.gameObject);
+        Fill(uiManagerPrefab);
+        Fill(gameManagerPrefab);
 
         var boot = new GameObject("Boot");
         boot.SetActive(false);
@@ -74,6 +76,50 @@ public static class Program
         restart.uiManagerPrefab = uiManagerPrefab;
         boot.AddComponent<Pretitle>();
         boot.SetActive(true);
+    }
+
+    // What the prefab's saved data gives a script: its serialized arrays, lists, strings and plain serializable objects
+    // are never null, and each of its engine parts (a canvas, a text, an animator, a child object) is a child that holds it.
+    static void Fill(GameObject go)
+    {
+        foreach (var script in go.GetComponents<MonoBehaviour>())
+        {
+            for (var type = script.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized
+                        || field.GetValue(script) != null) continue;
+                    Type t = field.FieldType;
+                    object value = null;
+                    if (t == typeof(string)) value = "";
+                    else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) value = Activator.CreateInstance(t);
+                    else if (t == typeof(GameObject)) value = Child(go, field.Name);
+                    else if (t == typeof(Transform)) value = Child(go, field.Name).transform;
+                    else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly == typeof(GameObject).Assembly)
+                        value = Child(go, field.Name).AddComponent(t);
+                    else if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false)
+                        && t.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(t);
+                    if (value != null) field.SetValue(script, value);
+                }
+            }
+        }
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static LoadingScreen Loader(GameObject parent, string name)
+    {
+        var loader = Child<LoadingScreen>(parent, name);
+        loader.gameObject.AddComponent<Animator>();
+        Child<Canvas>(loader.gameObject, "Canvas");
+        return loader;
     }
 
     static T Child<T>(GameObject parent, string name) where T : Component

@@ -28,7 +28,7 @@ public class Pretitle : MonoBehaviour {
 
 	private void Start() {
         // Needed in order to apply audio settings upon game load rather than wait for Settings panel to initialize
-        UserSettings.InitSettings();
+        UserSettings.InitSettings(isPreLoad: true);
     }
 
 }

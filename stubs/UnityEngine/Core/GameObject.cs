@@ -83,6 +83,8 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)Lifecycle.AddComponent(this, typeof(T));
 
+        public Component AddComponent(System.Type type) => Lifecycle.AddComponent(this, type);
+
         public T GetComponent<T>()
         {
             foreach (Component c in components)
