@@ -5,7 +5,6 @@ using System.Linq;
 using PelbeLia;
 using NaughtyAttributes;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 using NaughtyAttributes;
 using PelbeLia;
 using UnityEngine.Serialization;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's audio (UnityEngine.AudioSource, UnityEngine.Audio.AudioMixer): the play state is kept; no sound (the game's sound goes through FMOD).
+// Stand-in for Unity's audio (UnityEngine.AudioSource): the play state is kept; no sound (the game's sound goes through FMOD).
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -11,12 +11,5 @@ namespace UnityEngine
         {
             playing = true;
         }
-    }
-}
-
-namespace UnityEngine.Audio
-{
-    public class AudioMixer : Object
-    {
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's textures (UnityEngine.Texture, Texture2D, RenderTexture, Sprite, U2D.SpriteAtlas): CPU-side pixels only; nothing renders into them, so read pixels are transparent black.
+// Stand-in for Unity's textures (UnityEngine.Texture, Texture2D, RenderTexture, Sprite): CPU-side pixels only; nothing renders into them, so read pixels are transparent black.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -170,12 +170,5 @@ namespace UnityEngine
             foreach (byte b in data) c = table[(c ^ b) & 0xFF] ^ (c >> 8);
             return c ^ 0xFFFFFFFFu;
         }
-    }
-}
-
-namespace UnityEngine.U2D
-{
-    public class SpriteAtlas : Object
-    {
     }
 }
