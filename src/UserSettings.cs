@@ -19,8 +19,8 @@ public class UserSettings {
     /// Both files live under GameManager.persistentDataPath and are overwritten whole on every
     /// save; the value table and the control mapping are stored separately.
     /// </summary>
-    static string MAINPATH = GameManager.persistentDataPath + "/UserSettings.userSettings";
-    static string REWIREDPATH = GameManager.persistentDataPath + "/ControlMapping.userSettings";
+    static string MAINPATH => GameManager.persistentDataPath + "/UserSettings.userSettings";
+    static string REWIREDPATH => GameManager.persistentDataPath + "/ControlMapping.userSettings";
 
     /// <summary>
     /// Widths and heights pair up by index, so both arrays must keep the same length and order,

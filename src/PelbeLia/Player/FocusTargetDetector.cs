@@ -69,6 +69,7 @@ namespace PelbeLia.Player
 		private readonly HashSet<T> _validTargets;
 		private T _bestFocusTarget;
 
+		private static readonly bool s_TargetsAreEntities = typeof(Entity).IsAssignableFrom(typeof(T));
 		private static readonly string s_ProfilerGroup = nameof(FocusTargetDetector<T>);
 		private static readonly ProfilerMarker s_PerfMarkerRefreshColliders =
 			new(s_ProfilerGroup + "." + nameof(RefreshNearbyColliders));
@@ -276,12 +277,16 @@ namespace PelbeLia.Player
 			_validTargets.Clear();
 			for (int i = 0; i < _numCollidersInCache; i++)
 			{
-				if (!Entity.TryGetEntityFromCollider(_colliderCache[i], out List<Entity> entities))
+				// Targets that are not entities, such as the test stubs, sit on the collider itself.
+				IEnumerable<Component> candidates = Entity.TryGetEntityFromCollider(_colliderCache[i], out List<Entity> entities)
+					? entities
+					: s_TargetsAreEntities ? null : _colliderCache[i].GetComponents<T>();
+				if (candidates == null)
 					continue;
 
-				foreach (var entity in entities)
+				foreach (var candidate in candidates)
 				{
-					if (entity is not T focusTarget) continue;
+					if (candidate is not T focusTarget) continue;
 					// One target may own several colliders; this check stops it being tested more
 					// than once.
 					if (_validTargets.Contains(focusTarget)) continue;
