@@ -596,7 +596,7 @@ public class MoonSnailShell : InteractableEntity {
         }
         // Aligns the player aim with the framing camera so the hand-back does not jump.
         Player.singlePlayer.aimAngleX = loadInCameraTransform.eulerAngles.y;
-        CameraController.instance.StopCutscene(0.6f / 2);
+        CameraController.instance.StopCutscene(0.3f);
     }
 
     public void SetActivatedEffects(bool active) {
