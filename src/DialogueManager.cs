@@ -1103,18 +1103,7 @@ public partial class DialogueManager : MonoBehaviour{
     private void TryPlayAnimation(){
         var result = TryGetTagSplit("anim");
         if(result != null && result.Length == 2){
-            var ownerName = result[0];
-            Animator animator = null;
-            if(NPC.TryGetClosestCharacterbySpeakerID(in ownerName, out Character character)){
-                if(character.hasView && character.view.hasAnim){
-                    animator = character.view.anim;
-                }
-            }else{
-                CutsceneSpot spot = CutsceneSpot.GetSpot(ownerName);
-                if(spot){
-                    animator = spot.GetComponentInChildren<Animator>();
-                }
-            }
+            Animator animator = GetTagAnimator(result[0]);
             if(animator){
                 animator.Play(result[1]);
             }
@@ -1127,22 +1116,19 @@ public partial class DialogueManager : MonoBehaviour{
     private void TryPlayAnimationTrigger(){
         var result = TryGetTagSplit("animTrigger");
         if(result != null && result.Length == 2){
-            var ownerName = result[0];
-            Animator animator = null;
-            if(NPC.TryGetClosestCharacterbySpeakerID(in ownerName, out Character character)){
-                if(character.hasView && character.view.hasAnim){
-                    animator = character.view.anim;
-                }
-            }else{
-                CutsceneSpot spot = CutsceneSpot.GetSpot(ownerName);
-                if(spot){
-                    animator = spot.GetComponentInChildren<Animator>();
-                }
-            }
+            Animator animator = GetTagAnimator(result[0]);
             if(animator){
                 animator.SetTrigger(result[1]);
             }
         }
+    }
+
+    Animator GetTagAnimator(string ownerName){
+        if(NPC.TryGetClosestCharacterbySpeakerID(in ownerName, out Character character)){
+            return character.hasView && character.view.hasAnim ? character.view.anim : null;
+        }
+        CutsceneSpot spot = CutsceneSpot.GetSpot(ownerName);
+        return spot ? spot.GetComponentInChildren<Animator>() : null;
     }
 
     public void SetVOPaused(bool paused){
