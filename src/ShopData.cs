@@ -236,7 +236,7 @@ public class Cost
     {
         this.umamiCost = umamiCost;
         this.clipCost = clipCost;
-        this.itemCost = itemCost;
+        this.itemCost = itemCost ?? new JunkCollectable[0];
     }
     public Cost Copy()
     {
