@@ -30,8 +30,6 @@ namespace CameraShake
 
         public static Displacement operator *(Displacement a, float k) => new Displacement(a.position * k, a.eulerAngles * k);
 
-        public static Displacement operator *(float k, Displacement a) => a * k;
-
         /// Component-wise product, for a strength or axis multiplier.
         public Displacement ScaledBy(Displacement scale) =>
             new Displacement(Scale(position, scale.position), Scale(eulerAngles, scale.eulerAngles));

@@ -13,7 +13,6 @@ namespace Cinemachine
         public class VcamActivatedEvent : UnityEventBase
         {
             public void AddListener(Action<ICinemachineCamera, ICinemachineCamera> call) { Add(call); }
-            public void RemoveListener(Action<ICinemachineCamera, ICinemachineCamera> call) { Remove(call); }
 
             public void Invoke(ICinemachineCamera incoming, ICinemachineCamera outgoing)
             {

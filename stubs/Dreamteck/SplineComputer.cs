@@ -9,11 +9,6 @@ namespace Dreamteck.Splines
     public struct SplinePoint
     {
         public Vector3 position;
-
-        public SplinePoint(Vector3 position)
-        {
-            this.position = position;
-        }
     }
 
     public class SplineComputer : MonoBehaviour
@@ -22,12 +17,6 @@ namespace Dreamteck.Splines
         private readonly Dictionary<int, Node> _nodes = new Dictionary<int, Node>();
 
         public event Action onRebuild;
-
-        public void SetPoints(SplinePoint[] newPoints)
-        {
-            points = newPoints != null ? (SplinePoint[])newPoints.Clone() : new SplinePoint[0];
-            onRebuild?.Invoke();
-        }
 
         public double GetPointPercent(int pointIndex)
         {
@@ -45,8 +34,6 @@ namespace Dreamteck.Splines
             }
             return result;
         }
-
-        internal void ConnectNode(Node node, int pointIndex) => _nodes[pointIndex] = node;
 
         public Vector3 EvaluatePosition(double percent)
         {
@@ -95,23 +82,10 @@ namespace Dreamteck.Splines
         [Serializable]
         public class Connection
         {
-            public SplineComputer spline;
             public int pointIndex;
-
-            public Connection(SplineComputer spline, int pointIndex)
-            {
-                this.spline = spline;
-                this.pointIndex = pointIndex;
-            }
         }
 
         private readonly List<Connection> _connections = new List<Connection>();
-
-        public void AddConnection(SplineComputer computer, int pointIndex)
-        {
-            _connections.Add(new Connection(computer, pointIndex));
-            computer.ConnectNode(this, pointIndex);
-        }
 
         public Connection[] GetConnections() => _connections.ToArray();
     }

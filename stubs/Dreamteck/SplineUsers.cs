@@ -24,14 +24,6 @@ namespace Dreamteck.Splines
         public float followSpeed = 1f;
         private double _percent;
 
-        public double GetPercent() => _percent;
-
-        public void SetPercent(double percent)
-        {
-            _percent = percent < 0.0 ? 0.0 : percent > 1.0 ? 1.0 : percent;
-            ApplyPosition();
-        }
-
         protected virtual void Update()
         {
             if (!follow || spline == null) return;

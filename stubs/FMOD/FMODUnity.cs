@@ -32,8 +32,6 @@ namespace FMODUnity
         public static Bus GetBus(string path) => new Bus(path);
 
         public static VCA GetVCA(string path) => new VCA(path);
-
-        public static void SetEventLength(string path, float seconds) => StudioState.eventLengths[path] = seconds;
     }
 
     public static class RuntimeUtils

@@ -15,8 +15,6 @@ namespace FMOD
     {
         IntPtr nativeUtf8Ptr;
 
-        internal StringWrapper(IntPtr nativeUtf8Ptr) { this.nativeUtf8Ptr = nativeUtf8Ptr; }
-
         public static implicit operator string(StringWrapper wrapper) =>
             wrapper.nativeUtf8Ptr == IntPtr.Zero ? "" : Marshal.PtrToStringUTF8(wrapper.nativeUtf8Ptr);
 

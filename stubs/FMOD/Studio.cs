@@ -182,26 +182,12 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPaused(out bool paused)
-        {
-            var data = Data;
-            paused = data != null && data.paused;
-            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setVolume(float volume)
         {
             var data = Data;
             if (data == null) return RESULT.ERR_INVALID_HANDLE;
             data.volume = volume;
             return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            var data = Data;
-            volume = data != null ? data.volume : 0f;
-            return data == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
@@ -236,25 +222,6 @@ namespace FMOD.Studio
             data.callback = callback;
             data.callbackMask = callbackmask;
             return RESULT.OK;
-        }
-
-        public RESULT RaiseTimelineMarker(string markerName)
-        {
-            var data = Data;
-            if (data == null) return RESULT.ERR_INVALID_HANDLE;
-            if (data.callback == null || (data.callbackMask & EVENT_CALLBACK_TYPE.TIMELINE_MARKER) == 0) return RESULT.OK;
-            IntPtr namePtr = Marshal.StringToCoTaskMemUTF8(markerName);
-            IntPtr propertiesPtr = Marshal.AllocHGlobal(Marshal.SizeOf<TIMELINE_MARKER_PROPERTIES>());
-            try
-            {
-                Marshal.StructureToPtr(new TIMELINE_MARKER_PROPERTIES { name = new StringWrapper(namePtr) }, propertiesPtr, false);
-                return data.callback(EVENT_CALLBACK_TYPE.TIMELINE_MARKER, handle, propertiesPtr);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(propertiesPtr);
-                Marshal.FreeCoTaskMem(namePtr);
-            }
         }
     }
 
@@ -306,12 +273,6 @@ namespace FMOD.Studio
             StudioState.busPaused[path] = paused;
             return RESULT.OK;
         }
-
-        public RESULT getPaused(out bool paused)
-        {
-            StudioState.busPaused.TryGetValue(path ?? "", out paused);
-            return path == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
     }
 
     public struct VCA
@@ -324,14 +285,6 @@ namespace FMOD.Studio
         {
             if (path == null) return RESULT.ERR_INVALID_HANDLE;
             StudioState.vcaVolumes[path] = volume;
-            return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = 1f;
-            if (path == null) return RESULT.ERR_INVALID_HANDLE;
-            if (StudioState.vcaVolumes.TryGetValue(path, out float v)) volume = v;
             return RESULT.OK;
         }
     }

@@ -44,21 +44,6 @@ namespace Ink.Runtime
             }
         }
 
-        public List<Choice> currentChoices
-        {
-            get
-            {
-                var list = new List<Choice>();
-                foreach (var choice in _state.choices)
-                {
-                    if (choice.isInvisibleDefault) continue;
-                    choice.index = list.Count;
-                    list.Add(choice);
-                }
-                return list;
-            }
-        }
-
         public void ResetState()
         {
             _state = new StoryState(this);
@@ -87,13 +72,6 @@ namespace Ink.Runtime
             _state.choices.Clear();
             _state.top.pointer = pointer;
             VisitChangedContainers();
-        }
-
-        public void ChooseChoiceIndex(int choiceIdx)
-        {
-            var choices = currentChoices;
-            if (choiceIdx < 0 || choiceIdx >= choices.Count) throw new StoryException("Choice out of range: " + choiceIdx);
-            FollowChoice(choices[choiceIdx], true);
         }
 
         void FollowChoice(Choice choice, bool incrementTurn)

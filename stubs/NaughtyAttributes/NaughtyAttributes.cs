@@ -24,7 +24,6 @@ namespace NaughtyAttributes
     public class ShowIfAttribute : Attribute
     {
         public ShowIfAttribute(string condition) { }
-        public ShowIfAttribute(EConditionOperator conditionOperator, params string[] conditions) { }
     }
 
     public class HideIfAttribute : Attribute

@@ -23,20 +23,10 @@ namespace UnityEngine.Rendering.PostProcessing
         {
         }
 
-        public ParameterOverride(T value) : this(value, false)
-        {
-        }
-
         public ParameterOverride(T value, bool overrideState)
         {
             this.value = value;
             this.overrideState = overrideState;
-        }
-
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
         }
 
         /// Values that cannot blend switch to the target as soon as the weight is above zero.

@@ -8,15 +8,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 
-        public T AddSettings<T>() where T : PostProcessEffectSettings
-        {
-            T effect = (T)Activator.CreateInstance(typeof(T));
-            effect.name = typeof(T).Name;
-            effect.enabled.value = true;
-            settings.Add(effect);
-            return effect;
-        }
-
         public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
         {
             foreach (PostProcessEffectSettings effect in settings)

@@ -51,15 +51,6 @@ namespace Rewired
         public ControllerElementType elementType { get; }
         public string elementIdentifierName { get; }
         public int elementIndex { get; }
-
-        public ActionElementMap(int actionId, string actionName, ControllerElementType elementType, string elementIdentifierName, int elementIndex)
-        {
-            this.actionId = actionId;
-            this.actionName = actionName;
-            this.elementType = elementType;
-            this.elementIdentifierName = elementIdentifierName;
-            this.elementIndex = elementIndex;
-        }
     }
 
     public sealed class ControllerMap
@@ -69,12 +60,5 @@ namespace Rewired
         public string categoryName { get; }
         public bool enabled { get; set; } = true;
         public List<ActionElementMap> elementMaps { get; } = new List<ActionElementMap>();
-
-        public ControllerMap(ControllerType controllerType, int controllerId, string categoryName)
-        {
-            this.controllerType = controllerType;
-            this.controllerId = controllerId;
-            this.categoryName = categoryName;
-        }
     }
 }

@@ -22,9 +22,5 @@ namespace Rewired.UI.ControlMapper
         public event Action onScreenClosed;
         public event Action onScreenOpened;
         public InputManager rewiredInputManager { get; set; }
-
-        public void Open() => onScreenOpened?.Invoke();
-
-        public void Close(bool save) => onScreenClosed?.Invoke();
     }
 }

@@ -45,8 +45,6 @@ namespace Rewired
             if (old < 0f && value >= 0f) s.negativeUp = true;
         }
 
-        public float GetVibration(int motorIndex) => vibration[motorIndex];
-
         public bool GetButton(string actionName) => Active(actionName, out var s) && s.value > 0f;
 
         public bool GetButtonDown(string actionName) => Active(actionName, out var s) && s.down && s.value > 0f;
@@ -100,8 +98,6 @@ namespace Rewired
                 readonly List<ControllerMap> list = new List<ControllerMap>();
 
                 internal MapHelper() { }
-
-                public void AddMap(ControllerMap map) => list.Add(map);
 
                 public void SetMapsEnabled(bool state, string categoryName)
                 {

@@ -39,11 +39,6 @@ namespace TMPro
             }
         }
 
-        public void SetText(string sourceText)
-        {
-            text = sourceText;
-        }
-
         public float fontSize { get; set; } = 36f;
 
         public float fontSizeMin { get; set; } = 18f;

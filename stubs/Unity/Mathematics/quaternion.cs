@@ -18,7 +18,5 @@ namespace Unity.Mathematics
         public static quaternion Euler(Vector3 xyz) => new quaternion(Quaternion.Euler(xyz * Mathf.Rad2Deg));
 
         public static implicit operator Quaternion(quaternion q) => q.q;
-
-        public static implicit operator quaternion(Quaternion q) => new quaternion(q);
     }
 }

@@ -15,14 +15,6 @@ namespace UnityEngine
             set => clips = value != null ? (AnimationClip[])value.Clone() : new AnimationClip[0];
         }
 
-        // What the controller asset would hold: a behaviour on the state of that name (in any layer). Each
-        // Animator using the controller gets its own copy of it.
-        public void AddStateBehaviour(string stateName, StateMachineBehaviour behaviour)
-        {
-            behaviourStates.Add(stateName);
-            behaviours.Add(behaviour);
-        }
-
         internal IEnumerable<StateMachineBehaviour> BehavioursOf(string stateName)
         {
             for (int i = 0; i < behaviours.Count; i++)

@@ -52,12 +52,6 @@ namespace UnityEngine
         }
 
         public int fullPathHash => fullHash;
-
-        public int shortNameHash => shortHash;
-
-        public float normalizedTime => stateLength > 0f ? time / stateLength : 0f;
-
-        public float length => stateLength;
     }
 
     public class Animator : Behaviour
@@ -180,14 +174,10 @@ namespace UnityEngine
         Parameter Find(int hash) => runtime.parameters.TryGetValue(hash, out Parameter p) ? p : null;
 
         public void SetFloat(string name, float value) => Param(StringToHash(name), name, AnimatorControllerParameterType.Float).floatValue = value;
-        public void SetFloat(int id, float value) => Param(id, null, AnimatorControllerParameterType.Float).floatValue = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => Find(id)?.floatValue ?? 0f;
 
         public void SetInteger(string name, int value) => Param(StringToHash(name), name, AnimatorControllerParameterType.Int).intValue = value;
-        public void SetInteger(int id, int value) => Param(id, null, AnimatorControllerParameterType.Int).intValue = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => Find(id)?.intValue ?? 0;
 
         public void SetBool(string name, bool value) => Param(StringToHash(name), name, AnimatorControllerParameterType.Bool).boolValue = value;
         public void SetBool(int id, bool value) => Param(id, null, AnimatorControllerParameterType.Bool).boolValue = value;
@@ -196,9 +186,7 @@ namespace UnityEngine
 
         // A trigger stays set until reset: there are no transitions here to consume it.
         public void SetTrigger(string name) => Param(StringToHash(name), name, AnimatorControllerParameterType.Trigger).boolValue = true;
-        public void SetTrigger(int id) => Param(id, null, AnimatorControllerParameterType.Trigger).boolValue = true;
         public void ResetTrigger(string name) => Param(StringToHash(name), name, AnimatorControllerParameterType.Trigger).boolValue = false;
-        public void ResetTrigger(int id) => Param(id, null, AnimatorControllerParameterType.Trigger).boolValue = false;
 
         // ---- layers and states ----
 

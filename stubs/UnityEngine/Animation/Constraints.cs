@@ -7,7 +7,6 @@ namespace UnityEngine.Animations
     public struct ConstraintSource
     {
         public Transform sourceTransform { get; set; }
-        public float weight { get; set; }
     }
 
     public abstract class ConstraintBase : Behaviour

@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public bool isDone => done;
 
-        public float progress => done ? 1f : 0.9f;
-
         public bool allowSceneActivation
         {
             get => allowActivation;

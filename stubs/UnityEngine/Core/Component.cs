@@ -14,12 +14,6 @@ namespace UnityEngine
 
         public Transform transform => gameObjectRef != null ? gameObjectRef.transform : null;
 
-        public string tag
-        {
-            get => gameObjectRef.tag;
-            set => gameObjectRef.tag = value;
-        }
-
         public bool CompareTag(string tag) => gameObjectRef.CompareTag(tag);
 
         public T GetComponent<T>() => gameObjectRef.GetComponent<T>();
@@ -30,18 +24,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => gameObjectRef.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectRef.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObjectRef.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => gameObjectRef.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>() => gameObjectRef.GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive) => gameObjectRef.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => gameObjectRef.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => gameObjectRef.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObjectRef.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => gameObjectRef.SendMessage(methodName, null, options);
 
         public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
 
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {

@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(LogType.Log, Text(message), null);
 
-        public static void Log(object message, Object context) => Write(LogType.Log, Text(message), null);
-
         public static void LogWarning(object message) => Write(LogType.Warning, Text(message), null);
 
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, Text(message), null);

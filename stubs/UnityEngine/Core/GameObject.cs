@@ -153,8 +153,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -170,8 +168,6 @@ namespace UnityEngine
         // ---- messages ----
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {

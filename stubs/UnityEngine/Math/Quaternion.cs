@@ -25,12 +25,6 @@ namespace UnityEngine
             set => this = Euler(value);
         }
 
-        [JsonIgnore] public Quaternion normalized => Normalize(this);
-
-        public void Normalize() { this = Normalize(this); }
-
-        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
-
         public void ToAngleAxis(out float angle, out Vector3 axis)
         {
             Quaternion q = Normalize(this);
@@ -251,10 +245,6 @@ namespace UnityEngine
                 (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
         }
-
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) => Dot(lhs, rhs) > 1f - kEpsilon;
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) => !(lhs == rhs);
 
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
 

@@ -25,9 +25,6 @@ namespace UnityEngine
         [Obsolete("Use Random.Range instead")]
         public static float RandomRange(float min, float max) => Range(min, max);
 
-        [Obsolete("Use Random.Range instead")]
-        public static int RandomRange(int min, int max) => Range(min, max);
-
         public static Vector2 insideUnitCircle
         {
             get

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         bool playing;
 
-        public bool isPlaying => playing && isActiveAndEnabled;
-
         public void Play()
         {
             playing = true;

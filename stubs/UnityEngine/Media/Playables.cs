@@ -20,11 +20,6 @@ namespace UnityEngine.Playables
         }
 
         public double GetSpeed() => director != null ? director.graphSpeed : 0.0;
-
-        public void SetSpeed(double value)
-        {
-            if (director != null) director.graphSpeed = value;
-        }
     }
 
     public struct PlayableGraph
@@ -61,28 +56,11 @@ namespace UnityEngine.Playables
 
         public PlayState state => stateValue;
 
-        public double time
-        {
-            get => timeValue;
-            set => timeValue = value;
-        }
-
         public PlayableGraph playableGraph => new PlayableGraph(this);
 
         public void Play()
         {
             stateValue = PlayState.Playing;
-        }
-
-        public void Pause()
-        {
-            stateValue = PlayState.Paused;
-        }
-
-        public void Stop()
-        {
-            stateValue = PlayState.Paused;
-            timeValue = 0.0;
         }
 
         static void Advance()

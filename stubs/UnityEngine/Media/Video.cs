@@ -49,8 +49,6 @@ namespace UnityEngine.Video
 
         public bool isPrepared => prepared;
 
-        public bool isPlaying => playing && prepared;
-
         public void Prepare()
         {
             if (prepared || prepareFrame >= 0) return;

@@ -12,15 +12,5 @@ namespace UnityEngine
         public Collider collider => m_Collider;
 
         public Rigidbody rigidbody => ReferenceEquals(m_Collider, null) ? null : m_Collider.attachedRigidbody;
-
-        public Transform transform
-        {
-            get
-            {
-                Rigidbody body = rigidbody;
-                if (body != null) return body.transform;
-                return ReferenceEquals(m_Collider, null) ? null : m_Collider.transform;
-            }
-        }
     }
 }

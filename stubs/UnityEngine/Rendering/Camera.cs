@@ -187,18 +187,6 @@ namespace UnityEngine
             planes[5] = new Plane(-forward, t.position + forward * camera.farClipPlane);
         }
 
-        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
-        {
-            Vector3 c = bounds.center, e = bounds.extents;
-            foreach (Plane p in planes)
-            {
-                Vector3 n = p.normal;
-                float reach = Mathf.Abs(n.x) * e.x + Mathf.Abs(n.y) * e.y + Mathf.Abs(n.z) * e.z;
-                if (p.GetDistanceToPoint(c) + reach < 0f) return false;
-            }
-            return true;
-        }
-
         internal static bool TestPlanesSphere(Plane[] planes, Vector3 center, float radius)
         {
             foreach (Plane p in planes)

@@ -69,12 +69,6 @@ namespace UnityEngine
             referenceTransform = transform;
         }
 
-        public void SetDistanceReferencePoint(Vector3 point)
-        {
-            referenceTransform = null;
-            referencePoint = point;
-        }
-
         public bool IsVisible(int index)
         {
             if (index < 0 || index >= sphereCount) throw new IndexOutOfRangeException("Index was outside the bounds of the bounding spheres.");

@@ -35,12 +35,5 @@ namespace UnityEngine
                 copy[i] = new LOD(levels[i].screenRelativeTransitionHeight, levels[i].renderers != null ? (Renderer[])levels[i].renderers.Clone() : new Renderer[0]);
             return copy;
         }
-
-        public void SetLODs(LOD[] lods)
-        {
-            levels = new LOD[lods != null ? lods.Length : 0];
-            for (int i = 0; i < levels.Length; i++)
-                levels[i] = new LOD(lods[i].screenRelativeTransitionHeight, lods[i].renderers != null ? (Renderer[])lods[i].renderers.Clone() : new Renderer[0]);
-        }
     }
 }

@@ -18,12 +18,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Shader shader)
-        {
-            shaderRef = shader;
-            if (shader != null) name = shader.name;
-        }
-
         public Material(Material source)
         {
             if (source == null) return;
@@ -53,9 +47,7 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => properties.Set(Shader.PropertyToID(name), value);
-        public void SetFloat(int nameID, float value) => properties.Set(nameID, value);
         public float GetFloat(string name) => properties.Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int nameID) => properties.Get(nameID, 0f);
 
         public void SetColor(string name, Color value) => properties.Set(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => properties.Set(nameID, value);
@@ -63,17 +55,13 @@ namespace UnityEngine
         public Color GetColor(int nameID) => properties.Get(nameID, default(Color));
 
         public void SetVector(string name, Vector4 value) => properties.Set(Shader.PropertyToID(name), value);
-        public void SetVector(int nameID, Vector4 value) => properties.Set(nameID, value);
 
         public void SetMatrix(string name, Matrix4x4 value) => properties.Set(Shader.PropertyToID(name), value);
-        public void SetMatrix(int nameID, Matrix4x4 value) => properties.Set(nameID, value);
 
         public void EnableKeyword(string keyword)
         {
             if (!keywords.Contains(keyword)) keywords.Add(keyword);
         }
-
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
         // A renderer's own copy of a shared material (Renderer.material / materials).
         internal Material InstanceFor(Renderer owner)
@@ -90,22 +78,11 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => properties.Set(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => properties.Set(nameID, value);
-        public void SetInt(string name, int value) => properties.Set(Shader.PropertyToID(name), (float)value);
         public void SetInt(int nameID, int value) => properties.Set(nameID, (float)value);
         public void SetColor(string name, Color value) => properties.Set(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => properties.Set(nameID, value);
         public void SetVector(string name, Vector4 value) => properties.Set(Shader.PropertyToID(name), value);
-        public void SetVector(int nameID, Vector4 value) => properties.Set(nameID, value);
         public void SetTexture(string name, Texture value) => properties.Set(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value) => properties.Set(nameID, value);
-        public void SetVectorArray(string name, Vector4[] values) => properties.Set(Shader.PropertyToID(name), (Vector4[])values.Clone());
         public void SetVectorArray(int nameID, Vector4[] values) => properties.Set(nameID, (Vector4[])values.Clone());
-
-        public float GetFloat(string name) => properties.Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int nameID) => properties.Get(nameID, 0f);
-        public Color GetColor(string name) => properties.Get(Shader.PropertyToID(name), default(Color));
-        public Color GetColor(int nameID) => properties.Get(nameID, default(Color));
-        public Vector4 GetVector(string name) => properties.Get(Shader.PropertyToID(name), default(Vector4));
-        public Vector4 GetVector(int nameID) => properties.Get(nameID, default(Vector4));
     }
 }

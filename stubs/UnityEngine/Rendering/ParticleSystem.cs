@@ -200,8 +200,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() => Pause(true);
-
         public void Pause(bool withChildren)
         {
             foreach (ParticleSystem s in Targets(withChildren))

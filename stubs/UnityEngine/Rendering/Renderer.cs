@@ -97,11 +97,6 @@ namespace UnityEngine
             else propertyBlocks[index] = properties.properties.Copy();
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.properties = propertyBlocks.TryGetValue(-1, out ShaderProperties p) ? p.Copy() : new ShaderProperties();
-        }
-
         // World-space bounds: the local bounds of what is drawn, through the transform.
         public Bounds bounds
         {

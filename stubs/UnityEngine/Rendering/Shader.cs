@@ -54,11 +54,9 @@ namespace UnityEngine
         public static void SetGlobalVector(int nameID, Vector4 value) => globals.Set(nameID, value);
         public static void SetGlobalTexture(string name, Texture value) => globals.Set(PropertyToID(name), value);
         public static void SetGlobalTexture(int nameID, Texture value) => globals.Set(nameID, value);
-        public static void SetGlobalMatrix(string name, Matrix4x4 value) => globals.Set(PropertyToID(name), value);
         public static void SetGlobalMatrix(int nameID, Matrix4x4 value) => globals.Set(nameID, value);
 
         public static float GetGlobalFloat(string name) => globals.Get(PropertyToID(name), 0f);
-        public static float GetGlobalFloat(int nameID) => globals.Get(nameID, 0f);
     }
 
     // The property values of a material, a property block or the global table, by property id.

@@ -22,17 +22,6 @@ namespace UnityEngine
 
         public int baseMapResolution { get; set; } = 1024;
 
-        // Changing the resolution clears the maps (as Unity resamples them, none are kept here).
-        public int alphamapResolution
-        {
-            get => alphamaps.GetLength(0);
-            set
-            {
-                int r = Math.Max(16, value);
-                alphamaps = new float[r, r, alphamaps.GetLength(2)];
-            }
-        }
-
         public int alphamapWidth => alphamaps.GetLength(1);
 
         public int alphamapHeight => alphamaps.GetLength(0);
@@ -49,27 +38,6 @@ namespace UnityEngine
                     for (int l = 0; l < layers; l++)
                         result[j, i, l] = alphamaps[y + j, x + i, l];
             return result;
-        }
-
-        // The layer count follows the maps given.
-        public void SetAlphamaps(int x, int y, float[,,] map)
-        {
-            int height = map.GetLength(0), width = map.GetLength(1), layers = map.GetLength(2);
-            if (x < 0 || y < 0 || x + width > alphamapWidth || y + height > alphamapHeight)
-                throw new ArgumentException("Trying to access out-of-bounds terrain alphamap information.");
-            if (layers != alphamaps.GetLength(2))
-            {
-                float[,,] grown = new float[alphamapHeight, alphamapWidth, layers];
-                for (int j = 0; j < alphamapHeight; j++)
-                    for (int i = 0; i < alphamapWidth; i++)
-                        for (int l = 0; l < Math.Min(layers, alphamaps.GetLength(2)); l++)
-                            grown[j, i, l] = alphamaps[j, i, l];
-                alphamaps = grown;
-            }
-            for (int j = 0; j < height; j++)
-                for (int i = 0; i < width; i++)
-                    for (int l = 0; l < layers; l++)
-                        alphamaps[y + j, x + i, l] = map[j, i, l];
         }
     }
 }

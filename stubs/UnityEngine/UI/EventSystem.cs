@@ -18,11 +18,6 @@ namespace UnityEngine.EventSystems
         void OnDeselect(BaseEventData eventData);
     }
 
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
-
     public interface IPointerEnterHandler : IEventSystemHandler
     {
         void OnPointerEnter(PointerEventData eventData);
@@ -36,11 +31,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public class BaseEventData
@@ -74,22 +64,9 @@ namespace UnityEngine.EventSystems
             EngineLoop.onReset += () => systems.Clear();
         }
 
-        public static EventSystem current
-        {
-            get => systems.Count > 0 ? systems[0] : null;
-            set
-            {
-                if (value == null || !systems.Contains(value)) return;
-                systems.Remove(value);
-                systems.Insert(0, value);
-            }
-        }
-
         GameObject selected;
 
         public GameObject firstSelectedGameObject { get; set; }
-
-        public bool sendNavigationEvents { get; set; } = true;
 
         public bool alreadySelecting { get; private set; }
 

@@ -42,13 +42,6 @@ namespace UnityEngine.UI
 
         public Navigation navigation { get; set; }
 
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
-        }
-
         public virtual void OnSelect(BaseEventData eventData)
         {
         }
@@ -56,21 +49,9 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData)
         {
         }
-
-        // Interactable itself and in every CanvasGroup above it.
-        internal bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-                    if (g.enabled && !g.interactable) return false;
-            }
-            return true;
-        }
     }
 
-    public class Button : Selectable, ISubmitHandler, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -78,22 +59,6 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Press();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Press();
-        }
-
-        void Press()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            onClick.Invoke();
-        }
     }
 
     public class Toggle : Selectable
