@@ -50,7 +50,7 @@ public static class Program
         EngineLoop.MakePrefab(gameManagerPrefab);
         var gameManager = gameManagerPrefab.AddComponent<GameManager>();
         gameManagerPrefab.AddComponent<EventManager>();
-        gameManagerPrefab.AddComponent<PassengerManager>();
+        gameManagerPrefab.AddComponent<PassengerManager>().activeStowaways.AddRange(new StowawayCollectable[3]);
         gameManager.mssCollection = Resources.Load<MSSCollection>("Data/MSSCollection");
         gameManager.assetCollection = Resources.Load<AssetListCollection>("Data/AssetListCollection");
 
@@ -80,7 +80,7 @@ public static class Program
 
     // What the prefab's saved data gives a script: its serialized arrays, lists, strings and plain serializable objects
     // are never null, and each of its engine parts (a canvas, a text, an animator, a child object) is a child that holds it.
-    static void Fill(GameObject go)
+    public static void Fill(GameObject go)
     {
         foreach (var script in go.GetComponents<MonoBehaviour>())
         {

@@ -412,6 +412,7 @@ public class GameManager : MonoBehaviour
         CullableEntityPassesCullingDistanceThresholdOutput = null;
         CullableEntityCalculatedDistanceOutput?.Dispose();
         CullableEntityCalculatedDistanceOutput = null;
+        ListOfCullablesDirty = true;
     }
 
     [ContextMenu("Init Save File")]
