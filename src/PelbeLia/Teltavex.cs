@@ -8,7 +8,7 @@ namespace PelbeLia
 	/// <summary>
 	/// One log channel. DebugSettings_Loggers holds one per LoggerType; the static calls look the
 	/// channel up there and write through Debug. A disabled channel drops its messages. With no
-	/// loggers asset the message is written plainly.
+	/// loggers asset, or with the build's loggers disabled, the message is written plainly.
 	/// </summary>
 	[Serializable]
 	public class Teltavex
@@ -97,7 +97,7 @@ namespace PelbeLia
 		static Teltavex GetLogger(LoggerType loggerType)
 		{
 			DebugSettings_Loggers loggers = DebugSettings_Loggers.Loggers;
-			if (!loggers)
+			if (!loggers || DebugSettings.settings.debugBuildSettings.disableTeltavexLoggers)
 			{
 				return null;
 			}
