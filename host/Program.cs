@@ -51,6 +51,7 @@ public static class Program
         var gameManager = gameManagerPrefab.AddComponent<GameManager>();
         gameManagerPrefab.AddComponent<EventManager>();
         gameManagerPrefab.AddComponent<PassengerManager>().activeStowaways.AddRange(new StowawayCollectable[3]);
+        gameManagerPrefab.AddComponent<GameManagerLateUpdater>();
         gameManager.mssCollection = Resources.Load<MSSCollection>("Data/MSSCollection");
         gameManager.assetCollection = Resources.Load<AssetListCollection>("Data/AssetListCollection");
 

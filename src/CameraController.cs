@@ -480,6 +480,7 @@ public class CameraController : MonoBehaviour
         mainBrain.m_CameraActivatedEvent.AddListener(OnCameraActivated);
 
         shaker = cam.GetComponent<CameraShaker>();
+        layer = cam.GetComponent<PostProcessLayer>();
         cam.enabled = true;
         cameraDefaultLayers = cam.cullingMask;
     }

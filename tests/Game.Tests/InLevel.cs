@@ -3,6 +3,7 @@ using CameraShake;
 using Cinemachine;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 
 // What a level scene holds around the objects a test builds.
@@ -25,6 +26,7 @@ static class InLevel
         cam.AddComponent<Camera>();
         cam.AddComponent<CinemachineBrain>();
         cam.AddComponent<CameraShaker>();
+        cam.AddComponent<PostProcessLayer>();
         var controller = rig.AddComponent<CameraController>();
         controller.settings = ScriptableObject.CreateInstance<CameraSettings>();
         controller.settings.proximityShakeFalloff = AnimationCurve.Linear(0, 1, 30, 0);

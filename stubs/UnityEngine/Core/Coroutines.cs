@@ -177,7 +177,12 @@ namespace UnityEngine
                         c.waitFrame = endOfFramePass;
                         return;
                     case Coroutine other:
-                        if (other.finished) continue;
+                        if (other.finished)
+                        {
+                            // As in Unity, waiting on an ended coroutine still resumes on the next frame (LoadingScreen relies on it).
+                            c.wait = Wait.NextFrame;
+                            return;
+                        }
                         if (other.waiters == null) other.waiters = new List<Coroutine>();
                         other.waiters.Add(c);
                         c.wait = Wait.Coroutine;
