@@ -300,10 +300,8 @@ public class AudioManager {
         if (currentReverbZoneName != path) {
             if (reverbZoneInstance.isValid()) {
                 reverbZoneInstance.stop(0);
-                // The name is only recorded when a previous zone existed, so the first zone
-                // started leaves the stored name unchanged.
-                currentReverbZoneName = path;
             }
+            currentReverbZoneName = path;
             if (!string.IsNullOrEmpty(path)) {
                 try {
                     reverbZoneInstance = FMODUnity.RuntimeManager.CreateInstance(GetEventPath(path));
@@ -329,8 +327,8 @@ public class AudioManager {
         if (currentAmbienceName != path) {
             if (ambienceInstance.isValid()) {
                 ambienceInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-                currentAmbienceName = path;
             }
+            currentAmbienceName = path;
             if (!string.IsNullOrEmpty(path)) {
                 try {
                     ambienceInstance = FMODUnity.RuntimeManager.CreateInstance(GetEventPath(path));
