@@ -3,8 +3,6 @@ using TMPro;
 
 public class AdaptationButtonFlag : ShopButtonFlag
 {
-	public CostIcon costIcon;
-
 	public AdaptationCollectable adaptationData;
 
 	private AdaptationShopButtonList adaptationShop;

@@ -88,11 +88,11 @@ public class ShopButtonList : PagedButtonList
         {
             items.Add(shopData.items[c]);
         }
-        // The stowaway shop also offers back items the player sold, taken from the save's sale
-        // list for that shop.
+        // The stowaway shop also offers back items the player sold, taken from the save's
+        // LostStowaways sale list.
         if(shopData.shopID == StoreSaveData.ShopID.StowawayShop)
         {
-            var plundaData = CrabFile.current.storeData.shopLists[(int)StoreSaveData.ShopID.StowawayShop];
+            var plundaData = CrabFile.current.storeData.shopLists[(int)StoreSaveData.ShopID.LostStowaways];
             for(int c = 0; c < plundaData.sales.Count; c++)
             {
                 var sale = plundaData.sales[c];

@@ -293,8 +293,8 @@ public class Cost
         CrabFile.current.inventoryData.wallet.AddCurrency(InventoryData.CURRENCY.Clips, -clipCost, true);
         for (int i = 0; i < itemCost.Length; i++)
         {
-            // Adjusts each listed item by 1.
-            CrabFile.current.inventoryData.AdjustAmount(itemCost[i], 1);
+            // Takes one of each listed item.
+            CrabFile.current.inventoryData.AdjustAmount(itemCost[i], -1);
         }
         return true;
     }
