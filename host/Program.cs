@@ -79,30 +79,43 @@ public static class Program
         boot.SetActive(true);
     }
 
-    // What the prefab's saved data gives a script: its serialized arrays, lists, strings and plain serializable objects
-    // are never null, and each of its engine parts (a canvas, a text, an animator, a child object) is a child that holds it.
+    // What saved data gives a script or a data asset: its serialized strings, arrays, lists and plain serializable
+    // objects are never null.
+    public static void Saved(object target)
+    {
+        for (var type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(ScriptableObject); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type t = field.FieldType;
+                if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized || field.IsInitOnly
+                    || typeof(UnityEngine.Object).IsAssignableFrom(t) || field.GetValue(target) != null) continue;
+                if (t == typeof(string)) field.SetValue(target, "");
+                else if (t.IsArray) field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null
+                    && (t.IsDefined(typeof(SerializableAttribute), false) || t.IsGenericType)) field.SetValue(target, Activator.CreateInstance(t));
+            }
+        }
+    }
+
+    // A prefab's object: its scripts' saved data, and each of their engine parts (a canvas, a text, an animator, a child
+    // object) a child that holds it.
     public static void Fill(GameObject go)
     {
         foreach (var script in go.GetComponents<MonoBehaviour>())
         {
-            for (var type = script.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            Saved(script);
+            for (var type = script.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    Type t = field.FieldType;
                     if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized
                         || field.GetValue(script) != null) continue;
-                    Type t = field.FieldType;
-                    object value = null;
-                    if (t == typeof(string)) value = "";
-                    else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
-                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) value = Activator.CreateInstance(t);
-                    else if (t == typeof(GameObject)) value = Child(go, field.Name);
-                    else if (t == typeof(Transform)) value = Child(go, field.Name).transform;
+                    if (t == typeof(GameObject)) field.SetValue(script, Child(go, field.Name));
+                    else if (t == typeof(Transform)) field.SetValue(script, Child(go, field.Name).transform);
                     else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly == typeof(GameObject).Assembly)
-                        value = Child(go, field.Name).AddComponent(t);
-                    else if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false)
-                        && t.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(t);
-                    if (value != null) field.SetValue(script, value);
+                        field.SetValue(script, Child(go, field.Name).AddComponent(t));
                 }
             }
         }

@@ -29,7 +29,7 @@ public class EnemyTests : GameTest
         chase.nextState = idle;
         chase.minChaseTime = new Vector2(100, 100);
         var enemy = go.AddComponent<Enemy>();
-        Saved(enemy);
+        Program.Saved(enemy);
         enemy.stats = ScriptableObject.CreateInstance<EnemyStats>();
         enemy.stats.startingHealth = 100;
         enemy.stats.teltavexRadius = 20;
@@ -38,23 +38,6 @@ public class EnemyTests : GameTest
         prefab?.Invoke(enemy);
         go.SetActive(true);
         return enemy;
-    }
-
-    // The prefab's saved data: the script's serialized strings, arrays, lists, events and plain classes are never null.
-    static void Saved(MonoBehaviour script)
-    {
-        for (var type = script.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-        {
-            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type t = field.FieldType;
-                if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(script) != null
-                    || typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
-                if (t == typeof(string)) field.SetValue(script, "");
-                else if (t.IsArray) field.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null) field.SetValue(script, Activator.CreateInstance(t));
-            }
-        }
     }
 
     [Fact]
@@ -138,7 +121,7 @@ public class EnemyTests : GameTest
         {
             boss = e.gameObject.AddComponent<Boss>();
             InLevel.Serialized(boss, "enemy", e);
-            Saved(boss);
+            Program.Saved(boss);
             boss.bossName = "Boss_Test";
             boss.seenChoice.shallowsChoice = ProgressData.ShallowsProgress.NephroSeen;
             boss.fogWall = InLevel.Part(e.gameObject, "FogWall").transform;

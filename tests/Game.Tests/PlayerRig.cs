@@ -124,22 +124,11 @@ static class PlayerRig
         return s;
     }
 
-    // A data asset as the editor makes it: its serialized strings, arrays, lists, curves and plain classes are never null.
+    // A data asset as the editor makes it.
     static T Asset<T>() where T : ScriptableObject
     {
         var asset = ScriptableObject.CreateInstance<T>();
-        for (var type = typeof(T); type != typeof(ScriptableObject); type = type.BaseType)
-        {
-            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type t = field.FieldType;
-                if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized || field.GetValue(asset) != null
-                    || typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
-                if (t == typeof(string)) field.SetValue(asset, "");
-                else if (t.IsArray) field.SetValue(asset, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsClass && t.GetConstructor(Type.EmptyTypes) != null) field.SetValue(asset, Activator.CreateInstance(t));
-            }
-        }
+        Program.Saved(asset);
         return asset;
     }
 
