@@ -52,6 +52,7 @@ public static class Program
         gameManagerPrefab.AddComponent<EventManager>();
         gameManagerPrefab.AddComponent<PassengerManager>().activeStowaways.AddRange(new StowawayCollectable[3]);
         gameManagerPrefab.AddComponent<GameManagerLateUpdater>();
+        gameManagerPrefab.AddComponent<LevelDirector>().playerMain = "Player_Main";
         gameManager.mssCollection = Resources.Load<MSSCollection>("Data/MSSCollection");
         gameManager.assetCollection = Resources.Load<AssetListCollection>("Data/AssetListCollection");
 

@@ -33,8 +33,7 @@ static class PlayerRig
         GUIManager.instance.HUD.enemyHealthBarPrefab = Prefab<EnemyHealthBar>("EnemyHealthBar");
         Fill(GUIManager.instance.gameObject);
 
-        // The level: its director, the particle pool, the camera rig with its virtual cameras and post-processing, a floor.
-        new GameObject("LevelDirector").AddComponent<LevelDirector>();
+        // The level: the particle pool, the camera rig with its virtual cameras and post-processing, a floor.
         var particles = new GameObject("ParticleManager");
         particles.SetActive(false);
         var pool = particles.AddComponent<ParticleManager>();
