@@ -5,7 +5,9 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -25,7 +27,7 @@ public static class Program
         }) { IsBackground = true };
 
         EngineLoop.Reset();
-        Boot();
+        Start();
         reader.Start();
 
         while (!EngineLoop.quitRequested)
@@ -43,6 +45,15 @@ public static class Program
         return 0;
     }
 
+    // The boot scene and its first frames, then the pretitle's end: in the engine its animation event loads the title.
+    public static void Start()
+    {
+        Boot();
+        EngineLoop.Frames(5, 0.02f);
+        Pretitle.instance.GoToTitle();
+        EngineLoop.Frame();
+    }
+
     // The boot scene: Pretitle and RestartGameManager, whose prefabs hold the GameManager and the GUIManager.
     public static void Boot()
     {
@@ -55,6 +66,7 @@ public static class Program
         gameManagerPrefab.AddComponent<LevelDirector>().playerMain = "Player_Main";
         gameManager.mssCollection = Resources.Load<MSSCollection>("Data/MSSCollection");
         gameManager.assetCollection = Resources.Load<AssetListCollection>("Data/AssetListCollection");
+        gameManager.credits = Credits();
 
         var uiManagerPrefab = new GameObject("GUIManager");
         EngineLoop.MakePrefab(uiManagerPrefab);
@@ -76,8 +88,36 @@ public static class Program
         var restart = boot.AddComponent<RestartGameManager>();
         restart.gameManagerPrefab = gameManagerPrefab;
         restart.uiManagerPrefab = uiManagerPrefab;
-        boot.AddComponent<Pretitle>();
         boot.SetActive(true);
+        new GameObject("Pretitle").AddComponent<Pretitle>();
+    }
+
+    // The credits prefab: ThanksForPlaying over the CreditsManager's list, spawned from the credits table as the
+    // editor's Spawn button leaves it; each kind of entry is a prefab holding a text.
+    static GameObject Credits()
+    {
+        var credits = new GameObject("Credits");
+        EngineLoop.MakePrefab(credits);
+        credits.AddComponent<ThanksForPlaying>();
+        var manager = credits.AddComponent<CreditsManager>();
+        manager.creditsListTransform = Child<VerticalLayoutGroup>(credits, "CreditsList").transform;
+        manager.creditHeader = Entry("CreditHeader");
+        manager.creditSubheader = Entry("CreditSubheader");
+        manager.creditExtra = Entry("CreditExtra");
+        manager.creditBasic = Entry("CreditBasic");
+        manager.creditTitled = Entry("CreditTitled");
+        Child<TextMeshProUGUI>(manager.creditTitled, "Role").transform.SetAsFirstSibling();
+        Fill(credits);
+        manager.Spawn();
+        return credits;
+    }
+
+    static GameObject Entry(string name)
+    {
+        var entry = new GameObject(name);
+        EngineLoop.MakePrefab(entry);
+        Child<TextMeshProUGUI>(entry, "Text").gameObject.AddComponent<LocalizedText>();
+        return entry;
     }
 
     // What saved data gives a script or a data asset: its serialized strings, arrays, lists and plain serializable

@@ -79,7 +79,7 @@ public class CostumeHelper : MonoBehaviour
         {
             // The poncho only shows once the BasicFork unlock is held.
             defaultPoncho.SetActive(CrabFile.current.unlocks[SkillWorldUnlocks.BasicFork].unlocked);
-            defaultPoncho.GetComponentInChildren<Renderer>().sharedMaterial = c.ponchoMaterial;
+            defaultPoncho.GetComponentInChildren<Renderer>(true).sharedMaterial = c.ponchoMaterial;
             alternatePonchoTF.gameObject.SetActive(false);
         }
         else

@@ -462,7 +462,7 @@ public class GUIManager : MonoBehaviour
         {
             if (windows[i])
             {
-                windows[i].Close();
+                windows[i].ForceClose();
             }
         }
     }

@@ -16,7 +16,7 @@ public class BootTests : GameTest
         typeof(UserSettings).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
-    static string DataPath(string file) => Path.Combine(Application.persistentDataPath, file);
+    internal static string DataPath(string file) => Path.Combine(Application.persistentDataPath, file);
 
     static void Boot()
     {
@@ -25,12 +25,14 @@ public class BootTests : GameTest
     }
 
     // The title scene's save menu: SaveMenu and its three slot buttons with the parts the scene sets.
-    static SaveMenu TitleSaveMenu()
+    internal static SaveMenu TitleSaveMenu()
     {
         var go = new GameObject("SaveMenu");
         go.SetActive(false);
         var menu = go.AddComponent<SaveMenu>();
         menu.canvas = go.AddComponent<Canvas>();
+        menu.title = Label(go, "Title");
+        menu.deleteButtonImage = Part<Image>(go, "Delete");
         menu.loadedFiles = new List<CrabFile> { null, null, null };
         menu.saveButtons = new SaveFileButtonFlag[3];
         for (int i = 0; i < 3; i++)
@@ -79,10 +81,10 @@ public class BootTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static CrabFile StarterFile() => CrabFile.Replicate(Resources.Load<CrabFile>("Data/Starter Data/New Game(NO Touch!)"));
+    internal static CrabFile StarterFile() => CrabFile.Replicate(Resources.Load<CrabFile>("Data/Starter Data/New Game(NO Touch!)"));
 
     // What SaveData.SaveScrobToFile writes for a slot.
-    static void WriteSave(int slot, CrabFile file)
+    internal static void WriteSave(int slot, CrabFile file)
     {
         Directory.CreateDirectory(DataPath("Save" + (slot + 1)));
         File.WriteAllText(DataPath($"Save{slot + 1}/SaveFile_{slot}.CRAB"), JsonUtility.ToJson(SaveData.CreateJsonFile(file)) + "\n");

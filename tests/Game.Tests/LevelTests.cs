@@ -168,11 +168,6 @@ public class LevelTests : GameTest
     {
         var player = Player();
         var director = LevelDirector.instance;
-        var effects = CameraController.instance.optionalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
-        effects.settings.Add(ScriptableObject.CreateInstance<SCPE.Sunshafts>());
-        effects.settings.Add(ScriptableObject.CreateInstance<Bloom>());
-        effects.settings.Add(ScriptableObject.CreateInstance<AmbientOcclusion>());
-        director.playerMain = "Player_Main";
         var playerMain = SceneManager.LoadSceneAsync("Player_Main", LoadSceneMode.Additive);
         EngineLoop.Frame(0.02f);
         foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())

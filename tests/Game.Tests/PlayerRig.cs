@@ -19,15 +19,26 @@ static class PlayerRig
         if (type == LogType.Exception) exceptions.Add(condition + "\n" + stackTrace);
     }
 
-    public static Player Build()
+    // Starts collecting what the frames throw.
+    public static void Watch()
     {
         exceptions.Clear();
         Application.logMessageReceived -= OnLog;
         Application.logMessageReceived += OnLog;
+    }
+
+    public static Player Build()
+    {
+        Watch();
         InLevel.Boot();
         CrabFile.current.unlocks[SkillWorldUnlocks.BasicFork].unlocked = true;
         CrabFile.current.unlocks[SkillWorldUnlocks.String].unlocked = true;
+        return PlayerMain();
+    }
 
+    // What the Player_Main scene holds beside the boot prefabs: the level's parts the player touches and the player.
+    public static Player PlayerMain()
+    {
         // The boot prefabs' parts: the HUD's bars and prompts, the fishing UI.
         Fill(GUIManager.instance.HUD.gameObject);
         GUIManager.instance.HUD.enemyHealthBarPrefab = Prefab<EnemyHealthBar>("EnemyHealthBar");
@@ -47,6 +58,10 @@ static class PlayerRig
         rig.settings = Asset<CameraSettings>();
         rig.globalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
         rig.globalPostProcessing.sharedProfile.settings.Add(ScriptableObject.CreateInstance<DepthOfField>());
+        var effects = rig.optionalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
+        effects.settings.Add(ScriptableObject.CreateInstance<SCPE.Sunshafts>());
+        effects.settings.Add(ScriptableObject.CreateInstance<Bloom>());
+        effects.settings.Add(ScriptableObject.CreateInstance<AmbientOcclusion>());
         var floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
         floor.transform.position = new Vector3(0, -0.5f, 0);
