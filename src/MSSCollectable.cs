@@ -49,7 +49,7 @@ public class MSSCollectable : CollectableItemData
         {
             // A shell whose animator is not on gets its activation played and awaited before the
             // teleport starts.
-            if (goal.anim.GetBool("isOn") == false)
+            if (goal.anim.GetBool("On") == false)
             {
                 yield return goal.ActivateIEnum();
             }

@@ -12,7 +12,7 @@ public class DialogueTests : GameTest
     static DialogueManager Dialogue => GUIManager.instance.dialogue;
 
     // The GUIManager prefab's dialogue parts: the chatter box prefabs for each side and the banter subtitle box.
-    static void DialogueBoxes()
+    internal static void DialogueBoxes()
     {
         Dialogue.dialogueBoxPrefab = Box("DialogueBox", true);
         Dialogue.dialogueBoxPrefabLEFT = Box("DialogueBoxLEFT", true);

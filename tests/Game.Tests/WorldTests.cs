@@ -1,0 +1,280 @@
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The Shallows as the player reaches it from the title's Continue: the player in Player_Main, and the level manager
+// scenes as they hold their managers, world points and moon snail shells (the Shallows' second is the moon snail's
+// own) at the places their level data was baked from, each with its section's loading zone. The GUIManager prefab
+// holds the shell's menu. The player has activated the Shallows' first shell.
+static class InShallows
+{
+    public static Player Load()
+    {
+        var player = PlayerRig.Build();
+        player.gameObject.tag = "Player";
+        player.stats.flaskCount = new[] { 2, 3 };
+        var effects = CameraController.instance.optionalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
+        effects.settings.Add(ScriptableObject.CreateInstance<SCPE.Sunshafts>());
+        effects.settings.Add(ScriptableObject.CreateInstance<Bloom>());
+        effects.settings.Add(ScriptableObject.CreateInstance<AmbientOcclusion>());
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == "TheShallows_LevelManager") Manager(scene, Level.TheShallows, new[] { Vector3.up }, new Vector3(0, 0, 8), new Vector3(40, 0, 8));
+            if (scene.name == "TheExpiredGrove_LevelManager") Manager(scene, Level.TheExpiredGrove, new Vector3[0], new Vector3(20, 0, -20));
+        };
+        SceneManager.LoadSceneAsync("Player_Main", LoadSceneMode.Additive);
+        EngineLoop.Frame(0.02f);
+        foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())
+            SceneManager.MoveGameObjectToScene(root, SceneManager.GetSceneByName("Player_Main"));
+        GUIManager.instance.MSSMenuManager = ShellMenu();
+        StartScreen.Load(false);
+        EngineLoop.Frames(150, 0.02f);
+        Shells[0].Activate(true);
+        EngineLoop.Frames(20, 0.02f);
+        return player;
+    }
+
+    public static System.Collections.Generic.List<MoonSnailShell> Shells => LevelDirector.instance.levelManagers[0].moonSnailShells;
+
+    static void Manager(Scene scene, Level level, Vector3[] points, params Vector3[] shells)
+    {
+        SceneManager.SetActiveScene(scene);
+        var go = new GameObject("LevelManager");
+        go.SetActive(false);
+        var manager = go.AddComponent<LevelManager>();
+        manager.level = level;
+        var zone = new GameObject("LoadingZone_0");
+        zone.AddComponent<MeshRenderer>();
+        manager.LoadingZones = new[] { zone.AddComponent<LoadingZone>() };
+        manager.LoadingZones[0].loadSections = new int[0];
+        foreach (var at in points)
+        {
+            var point = InLevel.Part(go, "WorldPoint").AddComponent<WorldPoint>();
+            point.transform.position = at;
+            point.loadingGate = manager.LoadingZones[0];
+            manager.worldPoints.Add(point);
+        }
+        for (int i = 0; i < shells.Length; i++) manager.moonSnailShells.Add(Shell(shells[i], manager.LoadingZones[0], i == 1));
+        go.SetActive(true);
+    }
+
+    static MoonSnailShell Shell(Vector3 at, LoadingZone zone, bool moonSnails)
+    {
+        var go = new GameObject("MoonSnailShell");
+        go.SetActive(false);
+        go.transform.position = at;
+        var shell = moonSnails ? go.AddComponent<MoonSnailShell_Domain>() : go.AddComponent<MoonSnailShell>();
+        shell.anim = go.AddComponent<Animator>();
+        var view = InLevel.Part(go, "View");
+        view.AddComponent<Animator>();
+        shell.view = view.AddComponent<EntityView>();
+        InLevel.Part(view, "Body").AddComponent<MeshRenderer>();
+        shell.loadZone = zone;
+        Program.Fill(go);
+        shell.playerSpawnTransform.localPosition = new Vector3(0, 1, -2);
+        go.SetActive(true);
+        return shell;
+    }
+
+    // The shell's menu: its level-up and teleport panels.
+    static MSSMenuManager ShellMenu()
+    {
+        var go = InLevel.Part(GUIManager.instance.gameObject, "MSSMenu");
+        go.SetActive(false);
+        go.AddComponent<Canvas>();
+        var menu = go.AddComponent<MSSMenuManager>();
+        menu.isPersistentWindow = true;
+        menu.header = InLevel.Label(go, "Header");
+        menu.subheader = InLevel.Label(go, "Subheader");
+        menu.levelPanel = Panel<LevelPanel>(go);
+        menu.teleportPanel = Panel<TeleportPanel>(go);
+        menu.teleportPanel.zoneButtonList = InLevel.Part(menu.teleportPanel.gameObject, "Zones").AddComponent<ButtonList>();
+        menu.teleportPanel.mssButtonList = InLevel.Part(menu.teleportPanel.gameObject, "Shells").AddComponent<ButtonList>();
+        Program.Fill(menu.teleportPanel.zoneButtonList.gameObject);
+        Program.Fill(menu.teleportPanel.mssButtonList.gameObject);
+        Program.Fill(go);
+        go.SetActive(true);
+        return menu;
+    }
+
+    static T Panel<T>(GameObject parent) where T : MenuWindow
+    {
+        var go = InLevel.Part(parent, typeof(T).Name);
+        go.SetActive(false);
+        go.AddComponent<Canvas>();
+        var panel = go.AddComponent<T>();
+        panel.isPersistentWindow = true;
+        Program.Fill(go);
+        go.SetActive(true);
+        return panel;
+    }
+}
+
+public class ShellTests : GameTest
+{
+    static string SaveFile => GameManager.persistentDataPath + GameManager.savePaths[GameManager.instance.saveSlot] + "SaveFile_" + GameManager.instance.saveSlot + ".CRAB";
+
+    [Fact]
+    public void RestingAtAnActiveShellRefillsSavesAndOpensItsMenu()
+    {
+        var player = InShallows.Load();
+        System.IO.File.Delete(SaveFile);
+        player.RegisterHitEvent(new HitEvent(player, null, 10, Vector3.zero, player.GetCenter(), HITWEIGHT.Default));
+        player.umami = 10;
+        player.healthyEggCount = 0;
+        EngineLoop.Frames(5, 0.02f);
+        Assert.True(player.health < player.startingHealth);
+
+        InShallows.Shells[0].Interact();
+        EngineLoop.Frames(150, 0.02f);
+
+        Assert.Equal(player.startingHealth, player.health);
+        Assert.Equal(player.stats.startingUmami, player.umami);
+        Assert.Equal(2, player.healthyEggCount);
+        Assert.True(System.IO.File.Exists(SaveFile));
+        Assert.True(GUIManager.instance.MSSMenuManager.windowActive);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
+    public void WithoutTheForkTheShellGivesItAfterTheFailsafeChatter()
+    {
+        InShallows.Load();
+        CrabFile.current.unlocks[SkillWorldUnlocks.BasicFork].unlocked = false;
+        DialogueTests.DialogueBoxes();
+
+        InShallows.Shells[0].Interact();
+        EngineLoop.Frames(150, 0.02f);
+
+        Assert.True(CrabFile.current.unlocks[SkillWorldUnlocks.BasicFork].unlocked);
+        Assert.True(GUIManager.instance.dialogue.playingDialogue);
+        Assert.False(GUIManager.instance.MSSMenuManager.windowActive);
+        for (int i = 0; i < 20 && GUIManager.instance.dialogue.playingDialogue; i++) { GUIManager.uiInputPlayer.Tap("UIConfirm"); EngineLoop.Frames(30, 0.02f); }
+        Assert.True(GUIManager.instance.MSSMenuManager.windowActive);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
+    public void LeavingTheShellPutsThePlayerAtItsSpawnAndSaves()
+    {
+        var player = InShallows.Load();
+        var shell = InShallows.Shells[0];
+        shell.Interact();
+        EngineLoop.Frames(150, 0.02f);
+        System.IO.File.Delete(SaveFile);
+
+        GUIManager.uiInputPlayer.Tap("UICancel");
+        EngineLoop.Frames(150, 0.02f);
+
+        Assert.False(GUIManager.instance.MSSMenuManager.windowActive);
+        Assert.True(Vector3.Distance(shell.playerSpawnTransform.position, player.transform.position) < 0.5f, player.transform.position.ToString());
+        Assert.False(player.inMoonShell);
+        Assert.True(System.IO.File.Exists(SaveFile));
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+}
+
+public class TeleportTests : GameTest
+{
+    static TeleportPanel Panel(TeleportPanel.ZoneSelection zone)
+    {
+        var panel = GUIManager.instance.MSSMenuManager.teleportPanel;
+        panel.currentSelection = zone;
+        return panel;
+    }
+
+    [Fact]
+    public void TeleportTakesThePlayerToAnActiveShellOfTheLevelWithoutActivatingItAgain()
+    {
+        var player = InShallows.Load();
+        var shells = InShallows.Shells;
+        shells[1].Activate(true);
+
+        Panel(TeleportPanel.ZoneSelection.TheShallows).MssButton(1);
+        EngineLoop.Frames(250, 0.02f);
+
+        // The moon snail's shell is on: the player is not held through its five-second activation again.
+        Assert.True(Vector3.Distance(shells[1].playerSpawnTransform.position, player.transform.position) < 0.5f, player.transform.position.ToString());
+        Assert.Equal(1, CrabFile.current.locationData.mssIndex);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
+    public void TeleportToAShellOfAnotherLevelLoadsThatLevelAndPutsThePlayerAtIt()
+    {
+        var player = InShallows.Load();
+
+        Panel(TeleportPanel.ZoneSelection.TheExpiredGrove).MssButton(0);
+        EngineLoop.Frames(300, 0.02f);
+
+        Assert.Equal(Level.TheExpiredGrove, LevelDirector.instance.loadedLevel);
+        Assert.False(SceneManager.GetSceneByName("TheShallows_LevelManager").isLoaded);
+        Assert.True(SceneManager.GetSceneByName("2_TheExpiredGrove_Game_0").isLoaded);
+        var shell = InShallows.Shells[0];
+        Assert.True(Vector3.Distance(shell.playerSpawnTransform.position, player.transform.position) < 0.5f, player.transform.position.ToString());
+        Assert.Equal(Level.TheExpiredGrove, CrabFile.current.locationData.currentLevel);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+}
+
+public class AreaMapTests : GameTest
+{
+    // The illustrated loading screen's map of the saved place: the Shallows' page with its corners, two shell icons.
+    static void LoaderMap()
+    {
+        var loader = GUIManager.instance.blackFadeLoaderIllustrated;
+        var view = InLevel.Part(loader.gameObject, "MapView");
+        view.AddComponent<RectTransform>();
+        var go = InLevel.Part(view, "AreaMap");
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        var map = loader.areaMap = go.AddComponent<AreaMap>();
+        map.mapFromCrabfile = true;
+        map.pagurusIcon = InLevel.Part(go, "Pagurus").AddComponent<MapBossIcon>();
+        Program.Fill(map.pagurusIcon.gameObject);
+        Program.Fill(go);
+        map.mssIcons = new[] { Rect(go, "MSS_0"), Rect(go, "MSS_1") };
+        var page = new AreaMapDataSet { level = Level.TheShallows, bgTransform = Rect(go, "Background"), mapTransform = Rect(go, "Map") };
+        page.areaMapBottomLeft = Rect(page.bgTransform.gameObject, "BottomLeft");
+        page.areaMapBottomLeft.anchoredPosition = new Vector2(-200, -200);
+        page.areaMapTopRight = Rect(page.bgTransform.gameObject, "TopRight");
+        page.areaMapTopRight.anchoredPosition = new Vector2(200, 200);
+        page.mapTransform.gameObject.AddComponent<UnityEngine.UI.Image>();
+        map.areaMapDataSets = new[] { page };
+        go.SetActive(true);
+    }
+
+    static RectTransform Rect(GameObject parent, string name) => InLevel.Part(parent, name).AddComponent<RectTransform>();
+
+    static AreaMap Shown => AreaMap.areaMaps[AreaMap.areaMaps.Count - 1];
+
+    [Fact]
+    public void LoadingScreenMapShowsTheActivatedShellsAndWhereThePlayerWillBe()
+    {
+        InShallows.Load();
+        LoaderMap();
+        var shells = InShallows.Shells;
+        var panel = GUIManager.instance.MSSMenuManager.teleportPanel;
+        panel.currentSelection = TeleportPanel.ZoneSelection.TheShallows;
+
+        panel.MssButton(0);
+        EngineLoop.Frames(5, 0.02f);
+
+        // Shell 0 at (0, 0, 8) of the Shallows' map from (-100, -100) to (100, 100), on a page from (-200, -200) to (200, 200).
+        Assert.True(Shown.mssIcons[0].gameObject.activeSelf);
+        Assert.False(Shown.mssIcons[1].gameObject.activeSelf);
+        Assert.True(Vector2.Distance(new Vector2(0, 16), Shown.mssIcons[0].anchoredPosition) < 0.01f, Shown.mssIcons[0].anchoredPosition.ToString());
+        Assert.True(Vector2.Distance(new Vector2(0, 16), Shown.playerIcon.anchoredPosition) < 0.01f, Shown.playerIcon.anchoredPosition.ToString());
+
+        EngineLoop.Frames(250, 0.02f);
+        shells[1].Activate(true);
+        panel.MssButton(1);
+        EngineLoop.Frames(5, 0.02f);
+
+        Assert.True(Shown.mssIcons[0].gameObject.activeSelf);
+        Assert.True(Shown.mssIcons[1].gameObject.activeSelf);
+        Assert.True(Vector2.Distance(new Vector2(80, 16), Shown.playerIcon.anchoredPosition) < 0.01f, Shown.playerIcon.anchoredPosition.ToString());
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+}
