@@ -228,6 +228,7 @@ public class GameManager : MonoBehaviour
         }
 
         if (index == "maxFPS") UserSettings.SetFramerateCap();
+        if (index == "languageIndex") LocalizedText.SetLanguage(UserSettings.GetInt(index), true);
     }
 
     private void Awake()

@@ -162,4 +162,20 @@ public class OptionsTests : GameTest
         Assert.Equal(2, (int)assist["assist_preset"]);
         Assert.Equal(1, (int)assist["assist_preventItemLoss"]);
     }
+
+    [Fact]
+    public void ChoosingFrenchShowsTheFrenchTextAtOnce()
+    {
+        var menu = OptionsUI.Menu();
+        var language = OptionsUI.Choice(menu, "languageIndex", false, "English", "Francais");
+        var title = InLevel.Label(menu.gameObject, "Title");
+        title.SetIndex("LOADING");
+        menu.Open();
+        EngineLoop.Frames(3, 0.02f);
+        Assert.Equal("Loading", title.tmpro.text);
+
+        language.GetComponent<Button>().onClick.Invoke();
+
+        Assert.Equal("Chargement", title.tmpro.text);
+    }
 }
