@@ -8,7 +8,7 @@ public class MenuTests : GameTest
 {
     // The GUIManager prefab's pause menu: a persistent window that pauses while open, with its options window and
     // guides panel.
-    static PauseMenuManager PauseMenu()
+    internal static PauseMenuManager PauseMenu()
     {
         var go = new GameObject("PauseMenu");
         go.SetActive(false);

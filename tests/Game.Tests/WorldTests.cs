@@ -278,3 +278,96 @@ public class AreaMapTests : GameTest
         Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
     }
 }
+
+public class DebugToolTests : GameTest, System.IDisposable
+{
+    // The build settings a test changed are loaded afresh for the next.
+    void System.IDisposable.Dispose()
+    {
+        DebugSettings.settings = null;
+        Dispose();
+    }
+
+    static DebugSettings.DebugBuildSettings Build => DebugSettings.settings.debugBuildSettings;
+
+    // The GUIManager prefab's god mode readout.
+    static void Readout()
+    {
+        var readout = InLevel.Part(GUIManager.instance.gameObject, "GodmodeReadout");
+        GUIManager.instance.godmodeUI = readout.AddComponent<GodmodeReadout>();
+        Program.Fill(readout);
+    }
+
+    // The GUIManager prefab's pause menu with the debug panel that debug builds add as a tab, opened.
+    static DebugPanel PauseMenuWithDebugPanel()
+    {
+        Readout();
+        var menu = GUIManager.instance.pauseMenu = MenuTests.PauseMenu();
+        var go = InLevel.Part(menu.gameObject, "DebugPanel");
+        go.SetActive(false);
+        go.AddComponent<Canvas>();
+        menu.debugPanel = go.AddComponent<DebugPanel>();
+        Program.Fill(go);
+        go.SetActive(true);
+        EngineLoop.Frames(60, 0.02f);
+        GUIManager.uiInputPlayer.Tap("Pause");
+        EngineLoop.Frames(3, 0.02f);
+        return menu.debugPanel;
+    }
+
+    [Fact]
+    public void DebugPanelGivesEveryItemHealsAndMakesThePlayerUnhurtable()
+    {
+        var player = PlayerRig.Build();
+        Build.debugMode = true;
+        GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
+        player.RegisterHitEvent(new HitEvent(player, null, 10, Vector3.zero, player.GetCenter(), HITWEIGHT.Default));
+        var panel = PauseMenuWithDebugPanel();
+        Assert.Contains(panel, GUIManager.instance.pauseMenu.tabs);
+
+        panel.GiveAllItems();
+        panel.HealPlayer();
+        panel.ToggleGodMode();
+        EngineLoop.Frames(60, 0.02f);
+        player.RegisterHitEvent(new HitEvent(player, null, 10, Vector3.zero, player.GetCenter(), HITWEIGHT.Default));
+        EngineLoop.Frames(10, 0.02f);
+
+        Assert.Equal(99, CrabFile.current.inventoryData["StainlessRelic"].amount);
+        Assert.Equal(7, CrabFile.current.inventoryData["LurePouch"].amount);
+        Assert.Equal(player.startingHealth, player.health);
+        Assert.True(GameManager.instance.IsGodMode());
+        Assert.False(GUIManager.instance.pauseMenu.windowActive);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
+    public void ShippedSettingsLeaveTheDebugPanelOutOfThePauseMenu()
+    {
+        PlayerRig.Build();
+
+        var panel = PauseMenuWithDebugPanel();
+
+        Assert.True(GUIManager.instance.pauseMenu.windowActive);
+        Assert.DoesNotContain(panel, GUIManager.instance.pauseMenu.tabs);
+    }
+
+    [Fact]
+    public void DevHotkeyGTogglesGodModeOnlyWhereTheSettingsEnableHotkeys()
+    {
+        PlayerRig.Build();
+        Readout();
+        EngineLoop.Frames(10, 0.02f);
+
+        Input.Tap(KeyCode.G);
+        EngineLoop.Frames(2, 0.02f);
+        Assert.False(GameManager.instance.IsGodMode());
+
+        Build.enableDevHotkeys = true;
+        Input.Tap(KeyCode.G);
+        EngineLoop.Frames(2, 0.02f);
+
+        Assert.True(GameManager.instance.IsGodMode());
+        Assert.True(GUIManager.instance.godmodeUI.header.gameObject.activeSelf);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+}
