@@ -279,6 +279,65 @@ public class AreaMapTests : GameTest
     }
 }
 
+public class FishingTests : GameTest
+{
+    static Rewired.Player Pad => Rewired.ReInput.players.GetPlayer(0);
+
+    // A fish of the level in front of the player, who has learnt fishing and carries hooks, hooked by a thrown spear
+    // (the player's spear hits the enemies' layer). The fishing UI's prefab holds the fish on its holder's offset.
+    static FishingUI Hook()
+    {
+        var player = PlayerRig.Build();
+        CrabFile.current.unlocks[SkillTreeUnlocks.Fishing].unlocked = true;
+        player.barbedHooks = 3;
+        player.stats.spearHitMask = 1 | 1 << Enemy.LAYER;
+        var fish = InLevel.Enemy(Character.CHARACTERWEIGHT.Small);
+        fish.transform.position = new Vector3(0, 1, 8);
+        fish.stats.requireFishingGame = true;
+        fish.stats.fishingStats = ScriptableObject.CreateInstance<FishingStats>();
+        var ui = GUIManager.instance.fishingUI;
+        ui.fishOffset.SetParent(ui.theFishHolder, false);
+        ui.theFish.transform.SetParent(ui.fishOffset, false);
+        EngineLoop.Frames(60, 0.02f);
+        Pad.Press("Throw");
+        EngineLoop.Frames(10, 0.02f);
+        Pad.Release("Throw");
+        EngineLoop.Frame(0.02f);
+        player.view.ThrowSpear();
+        for (int i = 0; i < 60 && !ui.fishingInProgress; i++) EngineLoop.Frame(0.02f);
+        Assert.True(ui.fishingInProgress);
+        return ui;
+    }
+
+    [Fact]
+    public void HoldingTheStickAwayFromTheFishLandsIt()
+    {
+        var ui = Hook();
+
+        for (int i = 0; i < 200 && ui.fishingInProgress; i++)
+        {
+            Vector3 away = (ui.center.position - ui.theFish.transform.position).normalized;
+            Pad.SetAxis("CameraHorizontal", away.x);
+            Pad.SetAxis("CameraVertical", away.y);
+            EngineLoop.Frame(0.02f);
+        }
+
+        Assert.True(ui.succeeded);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
+    public void LeavingTheStickAloneLosesTheFish()
+    {
+        var ui = Hook();
+
+        EngineLoop.Frames(200, 0.02f);
+
+        Assert.True(ui.failed);
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+}
+
 public class DebugToolTests : GameTest, System.IDisposable
 {
     // The build settings a test changed are loaded afresh for the next.
