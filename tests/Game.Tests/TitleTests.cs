@@ -6,8 +6,8 @@ using Xunit;
 
 public class TitleTests : GameTest
 {
-    // What the scenes a game loads hold, built as each loads: Player_Main the player with the level parts it touches,
-    // TheShallows' level manager scene its manager with world point 0 and that point's loading zone.
+    // What the scenes a game loads hold, built as each loads: Title its menus, Player_Main the player with the level
+    // parts it touches, a level manager scene its manager with its world points and shells.
     public TitleTests()
     {
         PlayerRig.Watch();
@@ -17,26 +17,9 @@ public class TitleTests : GameTest
             SceneManager.SetActiveScene(scene);
             if (scene.name == "Title") TitleScene();
             if (scene.name == "Player_Main") PlayerRig.PlayerMain().gameObject.tag = "Player";
-            if (scene.name == "TheShallows_LevelManager") ShallowsManager();
+            InShallows.LevelScene(scene);
             SceneManager.SetActiveScene(was);
         };
-    }
-
-    static void ShallowsManager()
-    {
-        var go = new GameObject("LevelManager");
-        go.SetActive(false);
-        var manager = go.AddComponent<LevelManager>();
-        manager.level = Level.TheShallows;
-        var point = InLevel.Part(go, "WorldPoint_0").AddComponent<WorldPoint>();
-        point.transform.position = new Vector3(12, 1, -7);
-        point.loadingGate = InLevel.Part(go, "LoadingZone_0").AddComponent<LoadingZone>();
-        point.loadingGate.gameObject.AddComponent<MeshRenderer>();
-        point.loadingGate.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        point.loadingGate.loadSections = new int[0];
-        manager.worldPoints.Add(point);
-        manager.LoadingZones = new[] { point.loadingGate };
-        go.SetActive(true);
     }
 
     // The Title scene: StartScreen with its windows, its menu buttons and the save menu.
@@ -172,7 +155,7 @@ public class TitleTests : GameTest
         Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
         var player = Player.singlePlayer;
         Assert.NotNull(player);
-        Assert.Equal(new Vector3(12, 1, -7), player.transform.position);
+        Assert.Equal(Vector3.up, player.transform.position);
         Assert.Equal(Level.TheShallows, LevelDirector.instance.loadedLevel);
         Assert.True(SceneManager.GetSceneByName("TheShallows_Art_0").isLoaded);
         Assert.False(SceneManager.GetSceneByName("Title").isLoaded);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -14,15 +13,7 @@ static class InShallows
         var player = PlayerRig.Build();
         player.gameObject.tag = "Player";
         player.stats.flaskCount = new[] { 2, 3 };
-        var effects = CameraController.instance.optionalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
-        effects.settings.Add(ScriptableObject.CreateInstance<SCPE.Sunshafts>());
-        effects.settings.Add(ScriptableObject.CreateInstance<Bloom>());
-        effects.settings.Add(ScriptableObject.CreateInstance<AmbientOcclusion>());
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name == "TheShallows_LevelManager") Manager(scene, Level.TheShallows, new[] { Vector3.up }, new Vector3(0, 0, 8), new Vector3(40, 0, 8));
-            if (scene.name == "TheExpiredGrove_LevelManager") Manager(scene, Level.TheExpiredGrove, new Vector3[0], new Vector3(20, 0, -20));
-        };
+        SceneManager.sceneLoaded += (scene, mode) => LevelScene(scene);
         SceneManager.LoadSceneAsync("Player_Main", LoadSceneMode.Additive);
         EngineLoop.Frame(0.02f);
         foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())
@@ -33,6 +24,13 @@ static class InShallows
         Shells[0].Activate(true);
         EngineLoop.Frames(20, 0.02f);
         return player;
+    }
+
+    // A level manager scene's objects, built as it loads.
+    public static void LevelScene(Scene scene)
+    {
+        if (scene.name == "TheShallows_LevelManager") Manager(scene, Level.TheShallows, new[] { Vector3.up }, new Vector3(0, 0, 8), new Vector3(40, 0, 8));
+        if (scene.name == "TheExpiredGrove_LevelManager") Manager(scene, Level.TheExpiredGrove, new Vector3[0], new Vector3(20, 0, -20));
     }
 
     public static System.Collections.Generic.List<MoonSnailShell> Shells => LevelDirector.instance.levelManagers[0].moonSnailShells;
