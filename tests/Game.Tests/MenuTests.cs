@@ -23,8 +23,7 @@ public class MenuTests : GameTest
         var guides = InLevel.Part(go, "Guides");
         guides.SetActive(false);
         menu.tutorialPanel = guides.AddComponent<TutorialPanel>();
-        menu.tutorialPanel.collection = ScriptableObject.CreateInstance<TutorialCollection>();
-        menu.tutorialPanel.collection.tutorials = new TutorialData[0];
+        menu.tutorialPanel.collection = GlobalSettings.settings.tutorialCollection;
         Program.Fill(go);
         go.SetActive(true);
         return menu;

@@ -388,11 +388,6 @@ public class ShopTests : GameTest
         inventory.wallet.clips = 1000;
         GUIManager.instance.playerPuppetRenderer = InLevel.Part(GUIManager.instance.gameObject, "PlayerPuppet");
         GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
-        var tutorial = ScriptableObject.CreateInstance<TutorialData>();
-        tutorial.tutorialType = TutorialCollection.Tutorials.LevelUp;
-        tutorial.title = "Tutorial_LevelUp";
-        GlobalSettings.settings.tutorialCollection = ScriptableObject.CreateInstance<TutorialCollection>();
-        GlobalSettings.settings.tutorialCollection.tutorials = new[] { tutorial };
         InLevel.Part(GUIManager.instance.playerPuppetRenderer, "Puppet").AddComponent<Animator>();
         var go = new GameObject("LevelPanel");
         go.SetActive(false);

@@ -8,11 +8,7 @@ public class StowawayTests : GameTest
     {
         PlayerRig.Build();
         GUIManager.instance.tutorialPopup = GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
-        var whole = ScriptableObject.CreateInstance<TutorialData>();
-        whole.tutorialType = TutorialCollection.Tutorials.BloodStarWhole;
-        whole.title = "Tutorial_BloodStarWhole";
-        GlobalSettings.settings.tutorialCollection = ScriptableObject.CreateInstance<TutorialCollection>();
-        GlobalSettings.settings.tutorialCollection.tutorials = new[] { whole };
+        var whole = GlobalSettings.settings.tutorialCollection.GetPopup(TutorialCollection.Tutorials.BloodStarWhole);
         var inventory = CrabFile.current.inventoryData;
         int wholes = inventory.GetAmount("BloodstarWhole");
 
