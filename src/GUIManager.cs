@@ -611,6 +611,7 @@ public class GUIManager : MonoBehaviour
     public void EnableHUD(bool active)
     {
         hudEnabled = active;
+        if (active && HUD) HUD.gameObject.SetActive(true);
         UpdateHUDVisibility();
     }
 

@@ -28,12 +28,19 @@ static class PlayerRig
         CrabFile.current.unlocks[SkillWorldUnlocks.BasicFork].unlocked = true;
         CrabFile.current.unlocks[SkillWorldUnlocks.String].unlocked = true;
 
-        // The boot prefabs' parts: the HUD's bars and prompts, the fishing UI.
+        // The boot prefabs' parts: the HUD's bars and prompts, the fishing UI, the tutorial pop-ups.
         Fill(GUIManager.instance.HUD.gameObject);
         GUIManager.instance.HUD.enemyHealthBarPrefab = Prefab<EnemyHealthBar>("EnemyHealthBar");
+        GlobalSettings.settings.interactableIndicator = Prefab<Indicator>("InteractableIndicator").GetComponent<Indicator>();
         Fill(GUIManager.instance.gameObject);
+        GUIManager.instance.tutorialPopup = GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
+        // One umami bar a hundred, as each whorl husk adds a hundred.
+        GUIManager.instance.HUD.umamiBar.amountPerBar = 100;
+        // As StartScreen.Load does before a level: the HUD, hidden in the boot scene, shows.
+        GUIManager.instance.EnableHUD(true);
 
-        // The level: the particle pool, the camera rig with its virtual cameras and post-processing, a floor.
+        // The level: the particle pool, the camera rig with its virtual cameras (the default one behind the player's aim)
+        // and post-processing, a floor.
         var particles = new GameObject("ParticleManager");
         particles.SetActive(false);
         var pool = particles.AddComponent<ParticleManager>();
@@ -41,26 +48,33 @@ static class PlayerRig
         foreach (var field in typeof(ParticleManager).GetFields())
             if (field.GetValue(pool) is GameObject prefab) EngineLoop.MakePrefab(prefab);
         pool.explodeShellBreak.AddComponent<Explosion>();
+        InLevel.Part(pool.explodeShellBreak, "Hitbox").AddComponent<SphereCollider>().gameObject.AddComponent<Hitbox>();
+        pool.statusPopup = Prefab<StatusPopup>("StatusPopup").GetComponent<StatusPopup>();
         particles.SetActive(true);
         var rig = InLevel.CameraRig();
         Fill(rig.gameObject);
         rig.settings = Asset<CameraSettings>();
+        CameraController.DefaultCamera.Follow = CameraController.Transforms.FollowControlledHeading;
+        CameraController.DefaultCamera.gameObject.AddComponent<Cinemachine.Cinemachine3rdPersonFollow>();
         rig.globalPostProcessing.sharedProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
         rig.globalPostProcessing.sharedProfile.settings.Add(ScriptableObject.CreateInstance<DepthOfField>());
         var floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
         floor.transform.position = new Vector3(0, -0.5f, 0);
 
-        // The player: body, ground and gravity detectors, climb trigger, the view with its animator, mesh, stair
-        // detector and the fork's hitbox.
+        // The player: body, ground and gravity detectors at its feet, hurtbox, climb trigger, grab reach, the view with its
+        // animator, mesh, stair detector, the fork's hitbox and the ragdoll, the tech holder; all on the player's layer.
         var go = new GameObject("Player");
         go.SetActive(false);
         go.layer = Player.LAYER;
         go.AddComponent<Rigidbody>();
         var body = go.AddComponent<CapsuleCollider>();
-        go.AddComponent<GroundDetector>();
+        var ground = go.AddComponent<GroundDetector>();
         var gravity = InLevel.Part(go, "GravityDetector").AddComponent<GroundDetector>();
         gravity.isMainGroundDetector = false;
+        ground.offset = gravity.offset = Vector3.down;
+        ground.radius = gravity.radius = 0.25f;
+        InLevel.Part(go, "Hurtbox").AddComponent<SphereCollider>().gameObject.AddComponent<Hurtbox>();
         var climb = InLevel.Part(go, "ClimbDetector");
         var climbTrigger = climb.AddComponent<SphereCollider>();
         climbTrigger.isTrigger = true;
@@ -85,27 +99,56 @@ static class PlayerRig
         player.climbCollider = climbTrigger;
         player.gravityDetector = gravity;
         Fill(go);
+        var reach = player.grabRadius.gameObject.AddComponent<SphereCollider>();
+        reach.isTrigger = true;
+        reach.radius = 2;
         Fill(view);
         player.spearTether.sharedMaterial = new Material((Material)null);
         player.spearTether.enabled = false;
         playerView.costumehelper.defaultPoncho.AddComponent<MeshRenderer>();
-        playerView.forkMeshes = new Mesh[4];
-        playerView.forkMats = new Material[4];
-        go.transform.position = new Vector3(0, 1, 0);
+        var ragdoll = InLevel.Part(view, "Ragdoll");
+        ragdoll.SetActive(false);
+        playerView.ragdoll = ragdoll.AddComponent<Ragdoll>();
+        playerView.ragdoll.center = InLevel.Part(ragdoll, "Center").transform;
+        playerView.ragdoll.shell = InLevel.Part(ragdoll, "Shell").transform;
+        InLevel.Part(ragdoll, "Body").AddComponent<SkinnedMeshRenderer>();
+        playerView.fork.isKinematic = true;
+        playerView.fork.gameObject.AddComponent<CapsuleCollider>().enabled = false;
+        playerView.forkMeshes = new Mesh[6];
+        playerView.forkMats = new Material[6];
+        var tech = InLevel.Part(go, "TechHolder").AddComponent<TechHolder>();
+        Fill(tech.gameObject);
+        foreach (var part in go.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = Player.LAYER;
+
+        // The prefab, which the GameManager prefab holds to respawn the player where a debug build first placed it (the
+        // level has no level managers), placed on the floor.
+        EngineLoop.MakePrefab(go);
         go.SetActive(true);
-        return player;
+        InLevel.Serialized(GameManager.instance, "playerPrefab", go);
+        InLevel.Serialized(GameManager.instance, "debug_RespawnPosition", new Vector3(0, 1, 0));
+        var placed = UnityEngine.Object.Instantiate(go, new Vector3(0, 1, 0), Quaternion.identity);
+        attackHitbox = placed.transform.Find("View/ForkHitbox").GetComponent<Hitbox>();
+        return placed.GetComponent<Player>();
     }
 
-    // The player's tuning: walking, aiming, idling, umami and the spear with its prefab.
+    // The player's tuning: walking, sprinting, jumping, dodging, parrying, aiming, idling, umami and the spear with its
+    // prefab.
     static PlayerStats Stats()
     {
         var s = Asset<PlayerStats>();
         s.walkAccelerationRate = 60;
         s.walkAccelerationRateAir = 20;
+        s.sprintAccelerationRate = 100;
         s.controllerSensitivity = 100;
         s.idleTimerLimit = 60;
         s.startingUmami = 100;
+        s.jumpForce = 8;
+        s.initDodgeSpeedFast = 20;
+        s.dodgeInputLockTimeFast = 0.4f;
+        s.dodgeInvincibilityFramesLight = 12;
         s.umamiRegenOnHit = 10;
+        s.parryWindow = 0.3f;
+        s.parryInvincibility = 0.2f;
         s.throwChargeTime = 0.1f;
         s.spearHitMask = 1;
         s.spearTargetingRadius = 30;

@@ -387,7 +387,6 @@ public class ShopTests : GameTest
         var inventory = CrabFile.current.inventoryData;
         inventory.wallet.clips = 1000;
         GUIManager.instance.playerPuppetRenderer = InLevel.Part(GUIManager.instance.gameObject, "PlayerPuppet");
-        GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
         InLevel.Part(GUIManager.instance.playerPuppetRenderer, "Puppet").AddComponent<Animator>();
         var go = new GameObject("LevelPanel");
         go.SetActive(false);

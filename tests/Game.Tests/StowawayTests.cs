@@ -7,7 +7,6 @@ public class StowawayTests : GameTest
     public void FiveBloodstarLimbsBecomeAWholeBloodstar()
     {
         PlayerRig.Build();
-        GUIManager.instance.tutorialPopup = GUIManager.instance.tutorialPopupMini = InLevel.TutorialPopupPrefab();
         var whole = GlobalSettings.settings.tutorialCollection.GetPopup(TutorialCollection.Tutorials.BloodStarWhole);
         var inventory = CrabFile.current.inventoryData;
         int wholes = inventory.GetAmount("BloodstarWhole");
