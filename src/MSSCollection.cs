@@ -221,7 +221,7 @@ public class MSSCollection : ScriptableObject
         Level.TheOpenOcean => ooSectionData[index],
         Level.NewCarcinia => ncSectionData[index],
         Level.Scuttleport => scuttleSectionData[index],
-        Level.PinBarge => scuttleSectionData[index],
+        Level.PinBarge => pinbargeSectionData[index],
         Level.TheUnfathom => unfathomSectionData[index],
         Level.TheBleachedCity => bleachedSectionData[index],
         Level.TrashIsland => trashIslandSectionData[index],

@@ -165,4 +165,30 @@ public class BootTests : GameTest
         Assert.Equal("77", menu.saveButtons[1].breadCounter.currencyCounterText.text);
         Assert.Equal(1, menu.lastUsedFile);
     }
+
+    [Fact]
+    public void SlotOfASaveLeftStandingShowsItsOwnLevelsSection()
+    {
+        var file = StarterFile();
+        file.locationData.currentLevel = Level.PinBarge;
+        file.locationData.spawnIn = PlayerLocationData.SpawnIn.AnyPos;
+        file.locationData.activeSection = 1;
+        WriteSave(0, file);
+        Boot();
+        var collection = GameManager.instance.mssCollection;
+        collection.scuttleSectionData = Sections("Scuttle_0", "Scuttle_1", "Scuttle_2");
+        collection.pinbargeSectionData = Sections("PinBarge_0", "PinBarge_1");
+
+        var menu = TitleSaveMenu();
+        menu.InitAllSlots();
+
+        Assert.Equal("PinBarge_1", menu.saveButtons[0].subAreaText.index);
+    }
+
+    static SectionSaveFileData[] Sections(params string[] names) => Array.ConvertAll(names, name =>
+    {
+        var section = ScriptableObject.CreateInstance<SectionSaveFileData>();
+        section.displayName = name;
+        return section;
+    });
 }
