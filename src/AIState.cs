@@ -440,14 +440,16 @@ public class AIState : MonoBehaviour
                 if (debugNextState)
                 {
                     foreach (var t in possibleNextStates)
-                        t.state.CanEnterState();
+                        if (t.state != null)
+                            t.state.CanEnterState();
                 }
 
-                // Exit-time pick requires CanEnterState and skips zero weights; entries with null
-                // state are not filtered here.
+                // Exit-time pick requires CanEnterState and skips zero weights and entries with
+                // null state.
                 chosenTransition = Util.RandomSelection(
                         possibleNextStates.Where(s =>
                                                 !s.recentlyRepeated &&
+                                                s.state != null &&
                                                 s.state.StateIsValid() &&
                                                 s.state.CanEnterState() &&
                                                 s.weight != 0),
