@@ -48,9 +48,9 @@ public class AfterImage : MonoBehaviour
     public void SetActiveFrame(float percent)
     {
         int l = frames.Count;
-        // Rounding over 0..Count means a percent of 1 yields Count, which matches no frame, so
-        // every frame is hidden.
-        int activeFrame = Mathf.RoundToInt(Mathf.Lerp(0, l, percent));
+        // Flooring over 0..Count gives each frame an equal share; a percent of 1 yields Count,
+        // which is clamped to the last frame.
+        int activeFrame = Mathf.Min(Mathf.FloorToInt(Mathf.Lerp(0, l, percent)), l - 1);
 
         for (int i = 0; i < l; i++)
         {
