@@ -132,7 +132,7 @@ public class AreaMap : MonoBehaviour
     {
 
         // Set the Fogofmap
-        fogOfWar.gameObject.SetActive(location.currentLevel == Level.TheUnfathom && LightController.instance.currReverbZone != DepthFogPPSSettings.ReverbZone.SBC );
+        fogOfWar.gameObject.SetActive(location.currentLevel == Level.TheUnfathom && (!LightController.instance || LightController.instance.currReverbZone != DepthFogPPSSettings.ReverbZone.SBC));
 
         bool foundAMap = false;
         for (int i = 0; i < areaMapDataSets.Length; i++) {
