@@ -26,6 +26,11 @@ public class BallRig : MonoBehaviour
 	{
 		// Velocity and acceleration are finite differences over the frame; a zero deltaTime would
 		// divide by zero.
+		if (Time.deltaTime <= 0)
+		{
+			oldPos = transform.position;
+			return;
+		}
 		velocity = ((transform.position - oldPos) / Time.deltaTime);
 		acceleration = (velocity - oldVelocity) / Time.deltaTime;
 		// Smoothing at rate 5 per second damps frame-to-frame acceleration spikes.
