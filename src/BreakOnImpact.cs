@@ -96,7 +96,7 @@ public class BreakOnImpact : MonoBehaviour
 
 			if(explodeOutward)
 			{
-				brokenRigidbodies[i].AddExplosionForce(explodeForce, brokenRigidbodies[i].transform.position, explodeRadius);
+				brokenRigidbodies[i].AddExplosionForce(explodeForce, explodeTransform.position, explodeRadius);
 			}
 		}
 
