@@ -52,6 +52,8 @@ public class Bubbly : MonoBehaviour
             float nearestDist = 10000;
             for(int o = 0; o < closestEnemies.Count; o++)
             {
+                if (!closestEnemies[o])
+                    continue;
                 var dist = Vector3.Distance(particle.position, closestEnemies[o].GetCenter());
                 if(closestEnemies[o] && dist < nearestDist)
                 {
