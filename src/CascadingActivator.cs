@@ -118,6 +118,10 @@ public class CascadingActivator : ProgressReaderBase
                 }
                 defaultShouldBeActive = false;
             }
+            else if (entry.content)
+            {
+                entry.content.SetActive(false);
+            }
         }
         // defaultContent must be assigned, because it is set on every update.
         defaultContent.SetActive(defaultShouldBeActive);
