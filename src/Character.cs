@@ -718,7 +718,7 @@ public class Character : InteractableEntity
 		while (!hasCompleted)
 		{
 			t += Time.deltaTime;
-			yield return new WaitForSeconds(0.01f);
+			yield return null;
 			if (t > loopTime)
 			{
 				hasCompleted = true;
@@ -912,7 +912,7 @@ public class Character : InteractableEntity
                     entityRef.cachedKnockbackEvent = a;
 				}
 			}
-            if (b.raycastToGroundOnRelease)
+            if (b && b.raycastToGroundOnRelease)
             {
                 // For a player this replaces the knockback cached just above with a zero-force
                 // UltraHeavy event.
@@ -921,7 +921,7 @@ public class Character : InteractableEntity
             }
             grabbedEntity.GetReleased();
 
-            if (b.raycastToGroundOnRelease)
+            if (b && b.raycastToGroundOnRelease)
             {
 
                 RaycastHit hit = new RaycastHit();
@@ -937,7 +937,7 @@ public class Character : InteractableEntity
 
             }
 
-            if (b.raycastFromGrabberOnRelease)
+            if (b && b.raycastFromGrabberOnRelease)
             {
                 RaycastHit hit = new RaycastHit();
                 Vector3 from = transform.position + Vector3.up * 10;
@@ -962,7 +962,7 @@ public class Character : InteractableEntity
             {
                 grabbedEntity.IgnoreCollisions(this, 1.0f);
 				grabbedEntity = null;
-				Player.singlePlayer.view.Ragdoll(b.releaseForce * putativeKnockback);
+				Player.singlePlayer.view.Ragdoll((b ? b.releaseForce : 0f) * putativeKnockback);
 				return;
             }
 
