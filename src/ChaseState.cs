@@ -264,7 +264,8 @@ public class ChaseState : EnemyState
 
     void ProcessChasing()
     {
-        CheckStrafeState();
+        if (strafeIfLosBlocked)
+            CheckStrafeState();
         UpdateLookVector();
         MaintainLoops();
     }
