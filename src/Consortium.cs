@@ -56,7 +56,7 @@ public class Consortium : Crab
 		// of it horizontally.
 		if(teltavex && Player.singlePlayer.transform.position.y > this.transform.position.y + 18f)
 		{
-			return Vector2.Distance(Player.singlePlayer.transform.position.ZeroY(), this.transform.position.ZeroY()) < 15f;
+			return Vector3.Distance(Player.singlePlayer.transform.position.ZeroY(), this.transform.position.ZeroY()) < 15f;
 		}
 		return false;
 	}
