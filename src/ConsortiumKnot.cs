@@ -62,7 +62,7 @@ public class ConsortiumKnot : Enemy {
             view.Flash();
             // Particles spawn one unit from the contact point toward the source, aimed away from
             // the source and tilted upward.
-            ParticleManager.instance.SpawnHitEnemy(e.contactPoint + (e.source.GetCenter() - GetCenter()).normalized * 1, GetCenter() - e.source.GetCenter() + Vector3.up, 1);
+            if (e.source) ParticleManager.instance.SpawnHitEnemy(e.contactPoint + (e.source.GetCenter() - GetCenter()).normalized * 1, GetCenter() - e.source.GetCenter() + Vector3.up, 1);
         }
 
         if (e.source) e.source.OnSuccessfulHit(e);
