@@ -116,7 +116,7 @@ public class Crab : Enemy
 				Debug.DrawLine(cachedSelfTransform.position, cachedSelfTransform.position + moveVector, Color.red);
 
 				// Slopes of 60 degrees or more are treated like a cliff and stop forward forces.
-				bool isOnSteepSlope = Vector3.Angle(groundDetector.groundNormal, Vector3.up) >= 60;
+				bool isOnSteepSlope = groundDetector != null && Vector3.Angle(groundDetector.groundNormal, Vector3.up) >= 60;
 				bool facedCliff = this.FacingCliff(rb.velocity.normalized.ZeroY(), currentLedgeAvoidanceDistance, currentLedgeAvoidanceHeight, false, 5f, true);
 
 				if(canSwim || (!isOnSteepSlope && !facedCliff))
@@ -128,7 +128,7 @@ public class Crab : Enemy
 						// Direct mode turns the current velocity by at most rotateSpeed degrees
 						// per step instead of snapping to the new heading.
 						goalVelocity = Vector3.RotateTowards(goalVelocity, moveVector, Mathf.Deg2Rad * rotateSpeed, 0f);
-						if(!canSwim)
+						if(!canSwim && groundDetector != null)
 						{
 							goalVelocity = Vector3.ProjectOnPlane(goalVelocity, groundDetector.groundNormal).normalized * goalVelocity.magnitude;
 						}
