@@ -192,14 +192,14 @@ public class CrabFile : ScriptableObject
 		crabFile.valueTable = new Dictionary<string, object>(original.valueTable);
 		crabFile.assistTable = new Dictionary<string, int>(original.assistTable);
 
-		crabFile.unlocks = Instantiate(original.unlocks);
-		crabFile.progressData = Instantiate(original.progressData);
+		crabFile.unlocks = original.unlocks != null ? Instantiate(original.unlocks) : null;
+		crabFile.progressData = original.progressData != null ? Instantiate(original.progressData) : null;
 
-		crabFile.inventoryData = Instantiate(original.inventoryData);
+		crabFile.inventoryData = original.inventoryData != null ? Instantiate(original.inventoryData) : null;
 
-		crabFile.locationData = Instantiate(original.locationData);
+		crabFile.locationData = original.locationData != null ? Instantiate(original.locationData) : null;
 
-		crabFile.storeData = Instantiate(original.storeData);
+		crabFile.storeData = original.storeData != null ? Instantiate(original.storeData) : null;
 
 		// A sub-asset missing from the source is replaced by starter data loaded from Resources.
 		// That loaded asset is shared and not instantiated.
@@ -734,9 +734,11 @@ public class CrabFile : ScriptableObject
 		}
 		catch (Exception)
 		{
-			// If the key exists but holds a value that cannot parse, Add throws here too and is
-			// not caught.
-			valueTable.Add(index, false);
+			// If the key exists but holds a value that cannot parse, that value is left as it is.
+			if (!valueTable.ContainsKey(index))
+			{
+				valueTable.Add(index, false);
+			}
 			return false;
 		}
 	}
