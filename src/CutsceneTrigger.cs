@@ -37,7 +37,7 @@ public class CutsceneTrigger : MonoBehaviour
         if (content)
         {
             if (!parent) parent = transform.parent;
-            // Detached so it survives its parent being disabled; Update mirrors the parent's
+            // Detached so it survives its parent being disabled; OnTriggerEnter follows the parent's
             // active state instead.
             if (transform.parent) transform.SetParent(null, true);
 
@@ -50,12 +50,9 @@ public class CutsceneTrigger : MonoBehaviour
         GameManager.events.OnDialogueEnded -= ReActivate;
     }
 
-    private void Update()
+    private bool ParentInactive()
     {
-        if (parent)
-        {
-            gameObject.SetActive(parent.gameObject.activeInHierarchy);
-        }
+        return parent && !parent.gameObject.activeInHierarchy;
     }
 
     private bool TryDestroyIfSeen()
@@ -93,6 +90,7 @@ public class CutsceneTrigger : MonoBehaviour
     {
         if (!enabled) return;
         if (!gameObject.activeInHierarchy) return;
+        if (ParentInactive()) return;
 
         if (GUIManager.instance.loading) return;
         if (preventTriggerIfPlayerControlsInactive && !Player.singlePlayer.inputEnabled) return;
