@@ -63,8 +63,7 @@ public class DebugSettings : ScriptableObject
         }
 
         /// <summary>
-        /// Copies every field except enableAnalytics and automaticallySerializeLocalizationData,
-        /// which keep the values of the receiving object.
+        /// Copies every field.
         /// </summary>
         public void Copy(DebugBuildSettings inc)
         {
@@ -77,7 +76,9 @@ public class DebugSettings : ScriptableObject
             accessDemoGrove = inc.accessDemoGrove;
             enableDevHotkeys = inc.enableDevHotkeys;
             steamworksActive = inc.steamworksActive;
+            enableAnalytics = inc.enableAnalytics;
             disableTeltavexLoggers = inc.disableTeltavexLoggers;
+            automaticallySerializeLocalizationData = inc.automaticallySerializeLocalizationData;
             cacheSaveOnboss = inc.cacheSaveOnboss;
         }
     }
