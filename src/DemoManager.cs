@@ -79,9 +79,9 @@ public class DemoManager : MonoBehaviour
             CameraController.instance.StartCutscene(introAnimationCam, 0.6f, true, Ease.InOutCubic, true);
             introAnimation.Play("Intro");
             yield return new WaitForSeconds(3f);
-            QueueDialogueSnippet(0);
-            QueueDialogueSnippet(1);
-            QueueDialogueSnippet(2);
+            QueueDialogueSnippet(0, true);
+            QueueDialogueSnippet(1, true);
+            QueueDialogueSnippet(2, true);
         }
         else
         {
