@@ -234,10 +234,10 @@ public partial class DialogueManager : MonoBehaviour{
     List<string> queuedBanter = new List<string>();
 
     /// <summary>
-    /// Only one banter entry starts per frame, and only when no dialogue is flagged as playing.
+    /// Only one banter entry starts per frame, and only when no dialogue is flagged as playing and no conversation runs.
     /// </summary>
     void UpdateBanterQueue(){
-        if(!playingDialogue && queuedBanter.Count > 0){
+        if(!playingDialogue && !conversationActive && queuedBanter.Count > 0){
             StopCurrentConversation();
             currentConversationRoutine = PlayConversationRoutine(queuedBanter[0], ConversationType.FIGHTBANTER);
             StartCoroutine(currentConversationRoutine);
@@ -308,10 +308,10 @@ public partial class DialogueManager : MonoBehaviour{
                     }
 
 
+                    text = _testerStory.Continue();
                     if(TestQuestTags(_testerStory)){
                         hasQuest = true;
                     }
-                    text = _testerStory.Continue();
                     // The knot counts as able to continue as soon as one line produces non-empty
                     // text. Lines that hold only tags do not count.
                     if(!canContinue && !string.IsNullOrEmpty(text)){
@@ -531,6 +531,9 @@ public partial class DialogueManager : MonoBehaviour{
         if(forceImmediate){
             queuedBanter.Clear();
             SkipVO();
+            if(currentConversationType == ConversationType.FIGHTBANTER){
+                StopCurrentConversation();
+            }
         }
         queuedBanter.Add(index);
     }
@@ -1552,6 +1555,7 @@ public partial class DialogueManager : MonoBehaviour{
             StopCoroutine(currentConversationRoutine);
         }
         SkipVO(); CloseDialogueBoxes();
+        conversationActive = false;
     }
 
     private void CloseDialogueBoxes(){
@@ -1958,7 +1962,9 @@ public partial class DialogueManager : MonoBehaviour{
         InitializeInkProgressFlags(data.trashIslandBools.Cast<ProgressData.ProgressBool>().ToList());
         
 
-        UpdateInkProgressFlags(data);
+        if(progressDataInkVars.Count > 0){
+            UpdateInkProgressFlags(data);
+        }
     }
 
     /// <summary>
@@ -1981,8 +1987,8 @@ public partial class DialogueManager : MonoBehaviour{
     }
 
     /// <summary>
-    /// An empty tracking list triggers a full initialise, which calls this method again with the
-    /// list filled. Each tracked flag's unlocked value is then copied into the story.
+    /// An empty tracking list triggers a full initialise, which calls this method again if the
+    /// list is then filled. Each tracked flag's unlocked value is then copied into the story.
     /// </summary>
     public void UpdateInkProgressFlags(ProgressData data){
         if(progressDataInkVars.Count == 0){
