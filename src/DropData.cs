@@ -14,9 +14,9 @@ public class DropData : ScriptableObject
         // of 0 still passes on a roll of 0.
         int roll = Random.Range(0, 100);
         toReturn.rollValue = roll;
-        // The luck value is cast to int before the *100, so a fractional luck such as 0.5
-        // truncates to 0 and adds nothing; the total is clamped to 0..100.
-        int compare = Mathf.Clamp(dropChance + Player.singlePlayer.stats.addItemDropChance + (int)PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.Luck)*100, 0, 100);
+        // The luck value is scaled by 100 before the cast to int, so a fractional luck such as 0.5
+        // adds 50; the total is clamped to 0..100.
+        int compare = Mathf.Clamp(dropChance + Player.singlePlayer.stats.addItemDropChance + (int)(PassengerManager.instance.totalStowawayMods.GetStowawayModValue(StowawayModType.Luck)*100), 0, 100);
 
         if (roll <= compare)
         {
