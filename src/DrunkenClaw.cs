@@ -8,7 +8,7 @@ public class DrunkenClaw : StatusEffect
 
 
     /// <summary>
-    /// A -1 duration means no decay; the sine curve below then depends on a -1 total.
+    /// A -1 duration means no decay; the full multiplier then applies on every hit.
     /// </summary>
     public DrunkenClaw(float damageMultiplier, float totalDecayTime = -1f) : base(-1f)
     {
@@ -58,10 +58,10 @@ public class DrunkenClaw : StatusEffect
             {
                 if (affectedEntities.Contains(e.source))
                 {
-                    // Bonus follows a sine over the effect's life: 0 at start, full multiplier
+                    // Bonus follows a sine over a decaying effect's life: 0 at start, full multiplier
                     // halfway, 0 at the end; e.g. 3 of 4 s left gives sin(45°) ≈ 0.71 times.
-                    float multThisFrame =
-                        Mathf.Sin((1f - decayTime / totalDecayTime) * Mathf.PI) * damageMultiplier;
+                    float multThisFrame = decayOverTime ?
+                        Mathf.Sin((1f - decayTime / totalDecayTime) * Mathf.PI) * damageMultiplier : damageMultiplier;
                     e.stowawayDamageMultiplierMod += multThisFrame;
                 }
             }
