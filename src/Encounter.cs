@@ -149,6 +149,8 @@ public class Encounter : MonoBehaviour
         foreach (Enemy enemy in spawnedEnemies)
         {
             enemy.teltavex = true;
+            enemy.DeathEvent.RemoveListener(DeathListener);
+            enemy.DeathEvent.AddListener(DeathListener);
         }
         currentState = EncounterState.CombatActive;
     }
