@@ -13,6 +13,8 @@ public class EncounterClearProgress : MonoBehaviour
 
     public ProgressReaderBase.ChoiceEnum progressToSetOnComplete;
 
+    private bool cleared;
+
     private void OnEnable()
     {
         // Every entity kill in the game rechecks this encounter. The hit event's own data is not
@@ -26,6 +28,11 @@ public class EncounterClearProgress : MonoBehaviour
 
     private void CheckAllEnemiesDead(HitEvent e)
     {
+        if (cleared)
+        {
+            return;
+        }
+
         // Null slots are skipped, so an empty or all-null array counts as cleared on the first
         // kill.
         for (int i = 0; i < encounterEnemies.Length; i++)
@@ -42,7 +49,8 @@ public class EncounterClearProgress : MonoBehaviour
             }
         }
 
-        // Each later kill while this is enabled reaches here again and re-invokes OnClearEvent.
+        // Only the first clear reaches here; later kills return early above.
+        cleared = true;
         CrabFile.current.progressData[ProgressReaderBase.ParseChoice(progressToSetOnComplete)].unlocked = true;
         // Refresh the Ink flags after the unlock so dialogue sees it.
         DialogueManager.instance.UpdateInkProgressFlags(CrabFile.current.progressData);
