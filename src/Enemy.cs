@@ -1598,7 +1598,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 			{
 				PlayBlockEffect(e);
 				TryTakePoiseDamage(e, .5f);
-				if(!e.hitbox.entity.isRangedAttackEntity && e.source && e.hitbox && e.source.rb)
+				if(e.hitbox && !e.hitbox.entity.isRangedAttackEntity && e.source && e.source.rb)
 				{
 					const float selfKnockbackOnEnemyBlockBonus = 10f;
 					e.source.TakeSelfKnockback(this, e.hitbox.selfKnockback + selfKnockbackOnEnemyBlockBonus, e.hitbox.selfKnockbackCancelsLunge);
@@ -1671,7 +1671,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 						//also add hitPause to the source, but only if the weapon is melee
 						if(e.source && e.source.hasView)
 						{
-							if(e.hitbox.overrideHitPauseReceiver)
+							if(e.hitbox && e.hitbox.overrideHitPauseReceiver)
 							{
 								e.hitbox.overrideHitPauseReceiver.view.AddHitPause(0.20f);
 							}
