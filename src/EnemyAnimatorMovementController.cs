@@ -51,9 +51,10 @@ public class EnemyAnimatorMovementController : MonoBehaviour
 
         if (considerRotation)
         {
-            // prevLookVector is set only in Start, so this is the angle from the starting look
-            // direction. 5 degrees with rotateParameter 10 targets 0.5.
+            // prevLookVector holds the previous frame's look, so this is the angle turned since then
+            // in degrees. 5 degrees with rotateParameter 10 targets 0.5.
             rotateParam = Mathf.Lerp(rotateParam, Mathf.Clamp01(Vector3.Angle(prevLookVector, enemy.lookVector) / rotateParameter), Time.deltaTime * lerpSpeed);
+            prevLookVector = enemy.lookVector;
         }
         if(!forwardMovementOnly)
         {
