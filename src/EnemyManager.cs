@@ -37,9 +37,11 @@ public class EnemyManager : MonoBehaviour
     }
 
     public void CacheStartingTransforms() {
-        for (int i = 0; i < (enemies.Count - 1); i++) {
-            enemyPositions[i] = enemies[i].transform.position;
-            enemyRotations[i] = enemies[i].transform.rotation;
+        enemyPositions.Clear();
+        enemyRotations.Clear();
+        for (int i = 0; i < enemies.Count; i++) {
+            enemyPositions.Add(enemies[i].transform.position);
+            enemyRotations.Add(enemies[i].transform.rotation);
         }
     }
     
