@@ -62,6 +62,7 @@ public class BigCrystal : Enemy
 			DropUmami();
 			view.PlaySound("BreakGlass");
 			GameManager.events.TriggerEntityKilled(killEvent);
+			killedEventRaised = true;
 			// Destroyed outright after the effects, so nothing may run on this object after Die.
 			Object.Destroy(gameObject);
 		}

@@ -159,6 +159,9 @@ public class Entity : MonoBehaviour
             ALL_SPEAR_TARGETABLES.Remove(this);
 
         RemoveCollidersFromDictionary();
+
+        // Unity stops coroutines on deactivation, so the handle no longer refers to a running one.
+        activeKnockbackCo = null;
     }
 
     bool obtainedSelfTransform;
@@ -456,11 +459,14 @@ public class Entity : MonoBehaviour
         Die(new HitEvent(this));
 	}
 
+    protected bool killedEventRaised;
+
     public virtual void Die(HitEvent killEvent)
     {
         if (killEvent == null) killEvent = new HitEvent(this);
            
        GameManager.events.TriggerEntityKilled(killEvent);
+        killedEventRaised = true;
         Destroy(gameObject);
     }
 
@@ -756,13 +762,13 @@ public class Entity : MonoBehaviour
 
 		float damage = e.damage;
 
-        // Health is clamped at zero. Die is called first, and then the killed event fires again
-        // here, on top of the one Die already raises.
+        // Health is clamped at zero. The killed event is raised here only when Die did not raise
+        // it, as overrides of Die that skip Entity.Die do not.
         health = Mathf.Max(0, health - damage);
         if (health <= 0)
         {
             Die(e);
-            GameManager.events.TriggerEntityKilled(e);
+            if (!killedEventRaised) GameManager.events.TriggerEntityKilled(e);
             return true;
         }
 

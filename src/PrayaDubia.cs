@@ -556,6 +556,7 @@ public class PrayaDubia : Crab
             }
         }
         GameManager.events.TriggerEntityKilled(killEvent);
+        killedEventRaised = true;
         if (!phaseTwo)
         {
             Destroy(gameObject);

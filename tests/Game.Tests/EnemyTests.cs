@@ -71,11 +71,14 @@ public class EnemyTests : GameTest
         if (GameManager.instance.dropManager == null) GameManager.instance.dropManager = GameManager.instance.gameObject.AddComponent<DropManager>();
         EngineLoop.Frames(5, 0.02f);
         int clips = CrabFile.current.inventoryData.wallet.GetCurrencyAmount(InventoryData.CURRENCY.Clips);
+        int kills = 0;
+        GameManager.events.OnEntityKilled += e => kills++;
 
         enemy.RegisterHitEvent(new HitEvent(enemy, null, 150, Vector3.forward, enemy.transform.position, HITWEIGHT.Default));
         EngineLoop.Frames(200, 0.02f);
 
         Assert.True(enemy.dead);
+        Assert.Equal(1, kills);
         Assert.Equal(clips + 5, CrabFile.current.inventoryData.wallet.GetCurrencyAmount(InventoryData.CURRENCY.Clips));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Bloodstar(Clone)");
         Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));

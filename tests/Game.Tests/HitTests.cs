@@ -78,6 +78,19 @@ public class HitTests : GameTest
     }
 
     [Fact]
+    public void EntityDamagedToZeroHealthIsReportedKilledOnce()
+    {
+        InLevel.Boot();
+        var target = new GameObject("Target").AddComponent<Entity>();
+        int kills = 0;
+        GameManager.events.OnEntityKilled += e => kills++;
+
+        Assert.True(target.TakeDamage(new HitEvent(target, null, target.health + 1, Vector3.zero, Vector3.zero, HITWEIGHT.Default)));
+
+        Assert.Equal(1, kills);
+    }
+
+    [Fact]
     public void ShockAndMediumHitsCarryNoRelativeWeight()
     {
         Assert.Equal(0, HitEvent.GetRelativeHitWeight(HITWEIGHT.Shock));
