@@ -100,17 +100,17 @@ public class FPSSmiler : MonoBehaviour
         {
             // Thresholds are scanned from highest down and index 0 is the fallback, so thresholds
             // must ascend and smilerSprites needs at least as many entries.
+            smilerImage.sprite = smilerSprites[0];
             for (int i = smilerThresholds.Length - 1; i >= 1; i--)
             {
                 if (avgFps >= (double)smilerThresholds[i])
                 {
                     smilerImage.sprite = smilerSprites[i];
-                    // The return skips all jukebox handling below for that frame whenever a
-                    // threshold above index 0 matches.
-                    return;
+                    // The first matching threshold above index 0 wins; jukebox handling below
+                    // still runs.
+                    break;
                 }
             }
-            smilerImage.sprite = smilerSprites[0];
         }
 
         jukebox.SetActive(DebugSettings.settings.EnableJukebox);
