@@ -760,6 +760,8 @@ public class Firth : Crab
         mr.material = teleportMaterial;
         mr.material.SetFloat("_Dissolve", 0);
         mr.material.DOFloat(1, "_Dissolve", 1f);
+        Destroy(mr.material, 1f);
+        Destroy(mesh, 1f);
         var shape = teleportSparks.shape;
         shape.meshRenderer = mr;
         teleportSparks.Play();
