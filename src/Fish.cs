@@ -23,10 +23,14 @@ public class Fish : Crab
         base.OnEnable();
 
         if (bark) {
-            // The subscription happens on every enable with no matching unsubscribe.
             GameManager.events.OnStateTransition += TryBark;
             StartCoroutine(BarkRoutine());
         }
+    }
+
+    protected override void OnDisable() {
+        base.OnDisable();
+        GameManager.events.OnStateTransition -= TryBark;
     }
 
     private void TryBark(AIState previous, AIState next) {
@@ -44,11 +48,12 @@ public class Fish : Crab
         
         if (barkReady) {
             view.anim.Play("Bark");
+            barkReady = false;
         }
     }
 
     /// <summary>
-    /// Once the bark is ready it stays ready, since nothing shown clears barkReady. The timer only
+    /// Once the bark is ready it stays ready until the fish barks. The timer only
     /// counts while teltavex and free to act.
     /// </summary>
     private IEnumerator BarkRoutine() {
