@@ -348,12 +348,12 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// async void. A failed services init is logged, but StartDataCollection is still called
-    /// afterwards.
+    /// async void. A failed services init is logged and data collection is not started.
     /// </summary>
     private async void InitAnalytics()
     {
         var analyticsEnabled = DebugSettings.settings.debugBuildSettings.enableAnalytics;
+        if (!analyticsEnabled) return;
         try
         {
             await UnityServices.InitializeAsync(
@@ -362,6 +362,7 @@ public class GameManager : MonoBehaviour
         catch (Exception exception)
         {
             Teltavex.LogError("In a Try Catch: " + exception);
+            return;
         }
 
         AnalyticsService.Instance.StartDataCollection();
@@ -396,6 +397,8 @@ public class GameManager : MonoBehaviour
     {
         if (faded)
             Shader.SetGlobalFloat("FADE_TOGGLE", 0);
+
+        if (instance != this) return;
 
         if (instance == this)
         {
@@ -1224,7 +1227,7 @@ public class GameManager : MonoBehaviour
 
         // respawnLocation is built here but is not read later in this method.
         PlayerLocationData respawnLocation;
-        if (CrabFile.current.locationData.useMoonJellyport)
+        if (CrabFile.current.locationData.useMoonJellyport && RespawnSpawnPoint.activePoint != null)
         {
             respawnLocation = ScriptableObject.CreateInstance<PlayerLocationData>();
             respawnLocation.SetSpawnIn(PlayerLocationData.SpawnIn.AnyPos);
