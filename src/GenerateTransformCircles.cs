@@ -34,10 +34,9 @@ public class GenerateTransformCircles : MonoBehaviour
 
         for (int i = 0; i < nodeCount; i++)
         {
-            // Rotates this transform itself to get each direction, so its Y rotation is left at
-            // the last step.
-            transform.eulerAngles = new Vector3(0, interval * i, 0);
-            Vector3 newSpot = transform.position + (transform.forward * radius);
+            // Builds each direction from a Y rotation, leaving this transform's own rotation as it
+            // was.
+            Vector3 newSpot = transform.position + (Quaternion.Euler(0, interval * i, 0) * Vector3.forward * radius);
             spots.Add(newSpot);
         }
     }
