@@ -30,10 +30,10 @@ public class GroundedWizard : Wizard {
     }
 
     protected override void UpdateMovement() {
-        // The look vector is treated as Euler angles here, so the rotation here does not turn
-        // toward the player as a direction would.
+        // The look vector is a flat direction toward the player, and the facing turns toward it
+        // at lookRate.
         lookVector = vectorToPlayer.ZeroY();
-        transform.eulerAngles = Vector3.RotateTowards(transform.eulerAngles, lookVector, lookRate * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
+        transform.forward = Vector3.RotateTowards(transform.forward, lookVector, lookRate * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
         rb.AddForce(transform.forward.normalized * moveForce);
         TestAttack();
     }
