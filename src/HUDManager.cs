@@ -257,9 +257,9 @@ public class HUDManager : MonoBehaviour
                 shellAbilityAnim.SetBool(openParam, false);
             }
 
-            // The umami prompt is hidden while blocking; it is only touched when the icon's active
+            // The umami prompt is hidden while blocking; it is only touched when the prompt's active
             // state differs from the non-blocking state.
-            if (umamiAbilityIcon.gameObject.activeSelf != !Player.singlePlayer.blocking)
+            if (umamiAbilityPrompt.gameObject.activeSelf != !Player.singlePlayer.blocking)
             {
                 umamiAbilityPrompt.gameObject.SetActive(!Player.singlePlayer.blocking);
             }
