@@ -27,7 +27,7 @@ public class HeadLook : MonoBehaviour
 			headLook.transform.position = enemy.teltavexTarget.GetCenter();
 			headLook.weight = Mathf.Lerp(headLook.weight, 1f, Time.deltaTime * 5);
 		}
-		else
+		else if (!forcePlayerLook || enemy.dead)
 		{
 			// Revert back
 			headLook.weight = Mathf.Lerp(headLook.weight, 0f, Time.deltaTime * 5);
