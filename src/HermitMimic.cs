@@ -124,7 +124,7 @@ public class HermitMimic : Crab
         if (!hiding)
         {
             view.anim.Play("WaitingNotHiding");
-            StopHiding(true);
+            StopHiding(false);
         }
 
         // Bound while enabled and unbound in OnDisable, so fishing the shell drops it only from an
