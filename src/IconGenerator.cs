@@ -126,6 +126,10 @@ public class IconGenerator : MonoBehaviour
             // Empty slots in the list are skipped.
             if (unitySelected == null)
             {
+                if (solo > -1)
+                {
+                    yield break;
+                }
                 continue;
             }
             GameObject newGO = Instantiate(unitySelected.gameObject, Vector3.zero, Quaternion.identity);
