@@ -95,6 +95,7 @@ public class IdleState : EnemyState
     }
 
     bool skippedIdle;
+    bool defaultSkipTeltavexAnimation;
     protected override void OnEnable()
 	{
 		base.OnEnable();
@@ -192,6 +193,7 @@ public class IdleState : EnemyState
 
     void Awake()
     {
+        defaultSkipTeltavexAnimation = skipTeltavexAnimation;
         InitPatrolRoute();
     }
 
@@ -246,6 +248,7 @@ public class IdleState : EnemyState
 
         skippedIdle = false;
         wanderTick = 0;
+        skipTeltavexAnimation = defaultSkipTeltavexAnimation;
 
         if (repelFromOtherEnemies)
             if (!repellingIdleStates.Contains(this))
@@ -334,7 +337,7 @@ public class IdleState : EnemyState
 			if (Vector3.Angle(enemy.transform.forward.ZeroY(), enemy.vectorToTeltavexTarget.ZeroY()) > enemy.visualTeltavexAngle)
                 return false;
 
-            if (character.isPlayer && Player.singlePlayer.blocking && Player.singlePlayer.currentWalkVector.magnitude == 0)
+            if (character.teltavexTarget == Player.singlePlayer && Player.singlePlayer.blocking && Player.singlePlayer.currentWalkVector.magnitude == 0)
                 return false;
 
             // The check aims 2 units above the target's centre.
@@ -364,6 +367,7 @@ public class IdleState : EnemyState
         if (hasPingPongPatrol && reverseLookOnReturn && pingPongReturnJourney)
         {
             look = -look;
+            character.lookVector = Quaternion.Euler(look) * character.vectorToPathfindingTarget.normalized.ZeroY();
         }
         else
         {
