@@ -17,7 +17,7 @@ public class Indicator : MonoBehaviour
     {
         // time drives the bob of cos(time) times 10 pixels, advancing at two radians per second.
         time += Time.deltaTime * 2;
-        if (entity is null || entity.dead || !entity.isActiveAndEnabled || (!entity.interactable && !entity.destroyable))
+        if (entity == null || entity.dead || !entity.isActiveAndEnabled || (!entity.interactable && !entity.destroyable))
         { 
             if (gameObject.activeSelf)
                 gameObject.SetActive(false);
