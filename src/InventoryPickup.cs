@@ -11,6 +11,7 @@ public class InventoryPickup : Item
     /// </summary>
     public override void ObtainItem()
     {
+        base.ObtainItem();
         if (useName)
             CrabFile.current.inventoryData.AdjustAmount(itemName);
         else
