@@ -250,10 +250,10 @@ public class Item : InteractableEntity
     {
         RaycastHit hit = new RaycastHit();
 
-        // The cast starts 5 units above and reaches 50 down. The hit result is not checked, so on
-        // a miss hit.point is zero and the item moves to the world origin.
-        Physics.Raycast(item.transform.position + Vector3.up * 5, Vector3.down, out hit, 50, (int)GlobalSettings.settings.environmentLayers, QueryTriggerInteraction.Ignore);
-        item.transform.position = hit.point;
+        // The cast starts 5 units above and reaches 50 down. On a miss the item keeps its
+        // position.
+        if (Physics.Raycast(item.transform.position + Vector3.up * 5, Vector3.down, out hit, 50, (int)GlobalSettings.settings.environmentLayers, QueryTriggerInteraction.Ignore))
+            item.transform.position = hit.point;
         // Made kinematic so the item stays where it was placed.
         item.rb.isKinematic = true;
     }
