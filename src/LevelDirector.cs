@@ -377,6 +377,7 @@ public class LevelDirector : MonoBehaviour
                 scenesToLoad.Add(scene.name);
             }
         }
+        GameManager.events.OnSceneLoadingComplete -= levelManagers[0].GetCurrentGameScene;
         GameManager.events.OnSceneLoadingComplete += levelManagers[0].GetCurrentGameScene;
         TryLoad();
     }
@@ -406,15 +407,16 @@ public class LevelDirector : MonoBehaviour
         
         foreach (Scene scene in loadedScenes)
         {
-            if (scene.name != "PlayerMain")
+            if (scene.name != "Player_Main")
             {
                 var op = SceneManager.UnloadSceneAsync(scene.name);
                 unloadingOps.Add(op);
-                // A wait coroutine is started per unload, each sharing the same growing list, so
-                // LoadList can run several times.
-                StartCoroutine(WaitForUnloads(unloadingOps, choice));
             }
         }
+
+        // One wait coroutine is started once all unloads are issued, so LoadList runs once.
+        if (unloadingOps.Count > 0)
+            StartCoroutine(WaitForUnloads(unloadingOps, choice));
     }
 
     public void LoadList(List<string> chosenList)
@@ -714,8 +716,12 @@ public class LevelDirector : MonoBehaviour
 
         bool didLoading = false;
 
-        scenesToLoad = scenesToLoad.Distinct().ToList();
-        scenesToUnload = scenesToUnload.Distinct().ToList();
+        List<string> distinctLoad = scenesToLoad.Distinct().ToList();
+        scenesToLoad.Clear();
+        scenesToLoad.AddRange(distinctLoad);
+        List<string> distinctUnload = scenesToUnload.Distinct().ToList();
+        scenesToUnload.Clear();
+        scenesToUnload.AddRange(distinctUnload);
 
         // Strip Empty Scenes
         List<int> dTargets = new List<int>();
@@ -742,6 +748,10 @@ public class LevelDirector : MonoBehaviour
         foreach (int index in uTargets) {
             scenesToUnload.RemoveAt(index);
         }
+
+        // Names queued while this runs go to fresh lists and wait for a later call.
+        scenesToLoad = new List<string>();
+        scenesToUnload = new List<string>();
 
         GetAllLoadedScenes();
 
@@ -800,10 +810,6 @@ public class LevelDirector : MonoBehaviour
         loadList.Clear();
         yield return new WaitForSeconds(.05f);
 
-        // scenesToLoad and scenesToUnload are pointed at the now-cleared argument lists, so after
-        // the first call the fields and the passed lists are the same objects.
-        scenesToLoad = loadList;
-        scenesToUnload = unloadList;
         GetAllLoadedScenes();
 
         yield return new WaitForSeconds(.05f);
