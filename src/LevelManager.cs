@@ -65,8 +65,11 @@ public class LevelManager : MonoBehaviour
             nick.mode();
         }
         //deep copy the world level data asset to prevent data loss on play mode end
-        var starterData = Resources.Load<WorldData>("Data/WorldData/StarterWorldData");
-        worldData = WorldData.Replicate(starterData);
+        if (worldData == null)
+        {
+            var starterData = Resources.Load<WorldData>("Data/WorldData/StarterWorldData");
+            worldData = WorldData.Replicate(starterData);
+        }
         AssignMssData();
 
         // -1 marks that no section has been made active yet.
@@ -227,6 +230,7 @@ public class LevelManager : MonoBehaviour
     void OnDestroy()
     {
         GameManager.events.OnLevelLoadingComplete -= EnableLoadZones;
+        GameManager.events.OnSceneLoadingComplete -= GetCurrentGameScene;
         if (LevelDirector.instance)
         {
             LevelDirector.instance.RemoveLevelManager(this);
@@ -320,6 +324,7 @@ public class LevelManager : MonoBehaviour
             }
         }
         LevelDirector.instance?.TryLoad();
+        GameManager.events.OnSceneLoadingComplete -= GetCurrentGameScene;
         GameManager.events.OnSceneLoadingComplete += GetCurrentGameScene;
     }
 
@@ -339,6 +344,7 @@ public class LevelManager : MonoBehaviour
         // The loaded gameplay scene is looked up again once the director reports that loading is
         // complete.
         LevelDirector.instance.TryLoad();
+        GameManager.events.OnSceneLoadingComplete -= GetCurrentGameScene;
         GameManager.events.OnSceneLoadingComplete += GetCurrentGameScene;
     }
 
@@ -392,6 +398,7 @@ public class LevelManager : MonoBehaviour
         LoadList(sectionsToLoad);
         
         //have to set current scene after all scenes are loaded on load start
+        GameManager.events.OnSceneLoadingComplete -= GetCurrentGameScene;
         GameManager.events.OnSceneLoadingComplete += GetCurrentGameScene;
     }
 
