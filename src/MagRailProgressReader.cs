@@ -11,6 +11,10 @@ public class MagRailProgressReader : MonoBehaviour
     void Awake ()
     {
         follower = GetComponent<MagRailSplineFollower>();
+    }
+
+    private void OnEnable()
+    {
         GameManager.events.OnProgressCheck += TryFollow;
     }
 
