@@ -358,18 +358,18 @@ public class MeleeAttackState : EnemyState
     {
         this.enemy.pathfindingTarget = this.enemy.teltavexTarget.transform.position;
         var minMax = this.scaledPreferredRadius;
-        // When the target is too close, the pathfinding target becomes an offset vector of 1.2
-        // times minChaseDistance in the target's direction, not a world position.
+        // When the target is too close, the pathfinding target becomes a world position 1.2
+        // times minChaseDistance from the enemy, away from the target's direction.
         if (this.enemy.vectorToTeltavexTarget.magnitude < minMax.x)
         {
             var vectorToMinRange = (this.enemy.vectorToTeltavexTarget.normalized * this.enemy.minChaseDistance * 1.2f);
             if (this.enemy.canSwim)
             {
-                this.enemy.pathfindingTarget = new Vector3(vectorToMinRange.x, this.enemy.vectorToTeltavexTarget.y, vectorToMinRange.z);
+                this.enemy.pathfindingTarget = this.enemy.transform.position + new Vector3(-vectorToMinRange.x, this.enemy.vectorToTeltavexTarget.y, -vectorToMinRange.z);
             }
             else
             {
-                this.enemy.pathfindingTarget = vectorToMinRange.ZeroY();
+                this.enemy.pathfindingTarget = this.enemy.transform.position - vectorToMinRange.ZeroY();
             }
             
             Debug.DrawLine(this.enemy.GetCenter(), this.enemy.pathfindingTarget, Color.yellow);
