@@ -413,10 +413,7 @@ public class MenuWindow : MonoBehaviour
         if (!closing && closePressed)
         {
             TryOpenPrevious();
-            if (!doNotSelectOnOpen)
-            {
-                Close(true);
-            }
+            Close(true);
         }
     }
 
