@@ -47,11 +47,12 @@ public class MenuWindowTabbed : MenuWindow
 
     protected override MenuWindow OpenWindow()
     {
+        bool wasOpen = windowActive;
         var instace = base.OpenWindow();
-        // When the previous selection is remembered, the shown tab is left as it was, but
-        // currentTabIndex is still set to the starting tab.
+        // When the previous selection is remembered, the shown tab is left as it was, and so is
+        // currentTabIndex if the window was still open.
         if (!rememberPreviousSelection) SetTab(startingTabIndex);
-        currentTabIndex = startingTabIndex;
+        if (!rememberPreviousSelection || !wasOpen) currentTabIndex = startingTabIndex;
         return instace;
     }
 
