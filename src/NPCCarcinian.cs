@@ -59,10 +59,15 @@ public class NPCCarcinian : MonoBehaviour
 
 
     /// <summary>
-    /// On the first enable this runs before Start, so anim must already be assigned.
+    /// On the first enable this runs before Start, so anim is looked up here if unassigned.
     /// </summary>
     void OnEnable()
     {
+        if (!anim)
+        {
+            anim = GetComponent<Animator>();
+        }
+
         if (Application.isPlaying)
         {
             anim.SetFloat("CycleOffset", Random.value);
