@@ -16,6 +16,7 @@ public class NPC_Prawnathan : NPC_Shopkeeper
     [Required]
     public CutsceneContent trashDayCutscene;
     public List<string> prerequisiteShopScenes;
+    private bool nextPhaseQueued;
 
     /// <summary>
     /// Subscribed in Awake, and only when a cutscene is assigned. OnDestroy removes the handler
@@ -81,8 +82,9 @@ public class NPC_Prawnathan : NPC_Shopkeeper
     {
         // Checked after every dialogue, but only until VisitedAllShops is set, so the phase
         // triggers once.
-        if (!CrabFile.current.progressData[ProgressData.NewCarciniaProgress.VisitedAllShops].unlocked && SeenOtherShops())
+        if (!nextPhaseQueued && !CrabFile.current.progressData[ProgressData.NewCarciniaProgress.VisitedAllShops].unlocked && SeenOtherShops())
         {
+            nextPhaseQueued = true;
             // Started on GameManager so the routine keeps running even if this object is disabled.
             GameManager.instance.StartCoroutine(NextPhaseRoutine());
         }
