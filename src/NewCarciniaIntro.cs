@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class NewCarciniaIntro : MonoBehaviour
 {
-    private List<string> prerequisiteShopScenes;
+    private List<string> prerequisiteShopScenes = new List<string>();
 
     private void OnEnable()
     {
