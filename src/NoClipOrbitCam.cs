@@ -78,13 +78,13 @@ public class NoClipOrbitCam : MonoBehaviour
     }
 
     /// <summary>
-    /// Euler x is pitch and y is yaw; x arrives in 0 to 360, so 350 clamps to 90 on the next frame
-    /// rather than to -10.
+    /// Euler x is pitch and y is yaw; x arrives in 0 to 360 and is wrapped to -180 to 180, so 350
+    /// becomes -10.
     /// </summary>
     public void SetToStartForward(in Vector3 eulerAngles)
     {
         aimAngleX = eulerAngles.y;
-        aimAngleY = eulerAngles.x;
+        aimAngleY = Mathf.DeltaAngle(0f, eulerAngles.x);
     }
 
     private void OnDrawGizmos()
