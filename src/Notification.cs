@@ -24,13 +24,19 @@ public class Notification : MonoBehaviour
     bool dismissed = false;
     [HideInInspector] public NotificationData mostRecentData;
     private float timeDisplayed = 0;
+    private bool waitingToDisplay = false;
+
+    private void OnDisable()
+    {
+        waitingToDisplay = false;
+    }
 
     public void Play(string name, bool isStowaway = false, Sprite iconSprite = null, string desc ="", int amount = 0)
     {
         NotificationData data = new NotificationData(name, isStowaway, iconSprite, desc, amount);
-        // While PlayBig or PlaySmall is playing, new notifications wait in the queue. Otherwise
-        // they show at once.
-        if (anim.GetCurrentAnimatorStateInfo(0).IsName("PlayBig") || anim.GetCurrentAnimatorStateInfo(0).IsName("PlaySmall"))
+        // While PlayBig or PlaySmall is playing, or a notification is waiting to show, new
+        // notifications wait in the queue. Otherwise they show at once.
+        if (waitingToDisplay || anim.GetCurrentAnimatorStateInfo(0).IsName("PlayBig") || anim.GetCurrentAnimatorStateInfo(0).IsName("PlaySmall"))
         {
             queuedNotifs.Enqueue(data);
         }
@@ -91,6 +97,7 @@ public class Notification : MonoBehaviour
     {
         // Activated first, because a coroutine cannot start on an inactive object.
         gameObject.SetActive(true);
+        waitingToDisplay = true;
         StartCoroutine(DisplayRoutine(newData));
     }
 
@@ -103,6 +110,7 @@ public class Notification : MonoBehaviour
             yield return null;
         }
 
+        waitingToDisplay = false;
         dismissed = false;
         timeDisplayed = Time.time;
         // Stowaway notifications use the passenger color.
