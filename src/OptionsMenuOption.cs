@@ -257,9 +257,12 @@ public class OptionsMenuOption : MonoBehaviour
         if (Application.isPlaying)
         {
             // The slider value is floored before saving, so 4.9 is stored as 4.
-            UserSettings.SetInt(optionIndex, Mathf.FloorToInt(f));
+            if (isAssistMode)
+                CrabFile.current.SetAssistInt(optionIndex, Mathf.FloorToInt(f));
+            else
+                UserSettings.SetInt(optionIndex, Mathf.FloorToInt(f));
             GameManager.events.TriggerOptionsChanged(optionIndex);
-            print($"{optionIndex} is being set to f:{f} the result is: {UserSettings.GetInt(optionIndex)}");
+            print($"{optionIndex} is being set to f:{f} the result is: {(isAssistMode ? CrabFile.current.GetAssistInt(optionIndex) : UserSettings.GetInt(optionIndex))}");
         }
         UpdateSliderText();
     }
@@ -452,6 +455,7 @@ public class OptionsMenuOption : MonoBehaviour
             case OPTIONTYPE.Enum:
                 // The value is read as saved and used to index enumOptions without a range check.
                 currentEnum = isAssistMode ? CrabFile.current.GetAssistInt(optionIndex) : UserSettings.GetInt(optionIndex);
+                SaveLast();
 
                 UpdateEnumText();
 
