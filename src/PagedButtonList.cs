@@ -113,6 +113,7 @@ public class PagedButtonList : AutoPopulatedList
         int firstButtonToShow = itemsPerPage * currentPage;
         // With 4 per page, page 2 shows elements 8 to 11.
         int lastButtonToShow = firstButtonToShow + (itemsPerPage - 1);
+        listElements.Clear();
         for (int i = 0; i < allListElements.Count; i++)
         {
             if (i < firstButtonToShow || i > lastButtonToShow)
