@@ -274,6 +274,7 @@ public class ParticleManager : UnityEngine.MonoBehaviour {
             lr.endColor = UnityEngine.Color.Lerp(startColor, endColor, t);
             yield return null;
         }
+        UnityEngine.Object.Destroy(lr.gameObject);
     }
     public void SpawnStatusPopup(string index, UnityEngine.Vector3 position) {
         UnityEngine.Object.Instantiate(statusPopup, position, UnityEngine.Quaternion.identity).text.SetIndex(index);
