@@ -80,12 +80,15 @@ public class PassengerBehaviour : MonoBehaviour
 
     }
     /// <summary>
-    /// The base version sends the passenger to Follow; since shell is nulled before this call, the
-    /// nested ChangeState does not recurse back here.
+    /// The base version sends the passenger to Follow unless it was dropped; since shell is nulled
+    /// before this call, the nested ChangeState does not recurse back here.
     /// </summary>
     protected virtual void OnRemovedFromShell()
     {
-        ChangeState(PassengerState.Follow);
+        if(state != PassengerState.Dropped)
+        {
+            ChangeState(PassengerState.Follow);
+        }
     }
     /// <summary>
     /// Destroying a passenger also runs the removal hook, which in the base class calls ChangeState
