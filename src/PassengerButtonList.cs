@@ -48,7 +48,7 @@ public class PassengerButtonList : PagedButtonList
 
 		if (selected)
 		{
-			currentPage = (selectedPage / (maxGridWidth * maxGridHeight));
+			currentPage = ((selectedPage - 1) / (maxGridWidth * maxGridHeight));
 
 			_startingSelectedObject = selected.button;
 			GUIManager.instance.SetSelectedObject(GetStartingSelectedObject().gameObject);
