@@ -341,7 +341,7 @@ public class PassengerManager : MonoBehaviour
             UnsaveActivePassenger(i);
         }
 
-        SetPassengerEffects();
+        CalculateAllMods();
     }
 
     /// <summary>
@@ -353,7 +353,7 @@ public class PassengerManager : MonoBehaviour
         {
             activeStowaways[index] = null;
             UnsaveActivePassenger(index);
-            SetPassengerEffects();
+            CalculateAllMods();
         }
         catch
         {
