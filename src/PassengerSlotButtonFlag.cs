@@ -54,6 +54,7 @@ public class PassengerSlotButtonFlag : ButtonFlag, ISelectHandler, IEventSystemH
 		{
 			slotIcon.enabled = false;
 			emptySprite.enabled = false;
+			lockedSprite.enabled = true;
 			if ((bool)label)
 			{
 				label.text = "";
