@@ -193,7 +193,7 @@ public class Pathfinder : MonoBehaviour
                 {
                     if (!Physics.Linecast(currentNode.position, target, GlobalSettings.settings.environmentLayers))
                     {
-                        PathfinderNode linecastNode = new PathfinderNode(target, complexity);
+                        PathfinderNode linecastNode = new PathfinderNode(target, complexity, currentNode);
                         currentNodes.Add(linecastNode);
                         ConfirmRoute(linecastNode);
 
