@@ -331,7 +331,7 @@ namespace PelbeLia.VFX
             Vector3 backwards = orientation * Vector3.back;
             // With a zero step the offset is held and nothing is integrated, avoiding a division
             // by zero below.
-            if (Mathf.Approximately(0, deltaTime)) return _currentLengthOffset * backwards;
+            if (Mathf.Approximately(0, Time.deltaTime)) return _currentLengthOffset * backwards;
 
             float delta = CameraDistanceOffset - _currentLengthOffset;
             if (CloseEnough(delta))
@@ -374,12 +374,13 @@ namespace PelbeLia.VFX
             // new velocity.
             float dx = Time.deltaTime * (_currentLengthVelocity + 0.5f * dv);
             float deltaDirection = Mathf.Sign(dx);
+            float targetOffset = _currentLengthOffset + delta;
 
             // If this step would pass the target, it snaps there and stops, instead of oscillating
             // around it.
-            if (deltaDirection * (_currentLengthOffset + dx) >= deltaDirection * CameraDistanceOffset)
+            if (deltaDirection * (_currentLengthOffset + dx) >= deltaDirection * targetOffset)
             {
-                _currentLengthOffset = CameraDistanceOffset;
+                _currentLengthOffset = targetOffset;
                 _currentLengthVelocity = 0;
             }
             else
