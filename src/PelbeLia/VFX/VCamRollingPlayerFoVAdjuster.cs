@@ -27,7 +27,7 @@ namespace PelbeLia.VFX
         {
             // Works out how far the FOV already is toward the current goal, so a reversal midway
             // continues from there without a jump.
-            float t = Mathf.Clamp01((_lastSetFov - _originalFov) / (rollingFoV - _originalFov));
+            float t = Mathf.InverseLerp(_originalFov, rollingFoV, _lastSetFov);
             return _playerIsRollingHardcoreToTheMax ? t : 1 - t;
         }
 
