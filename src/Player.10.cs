@@ -225,6 +225,7 @@ public partial class Player : Character
 	public void ForceSafeSpot(Vector3 position)
 	{
 		safeSpotCache.Clear();
+		currentSafeSpot = position;
 		lastGroundedPosition = position;
 		lastGroundedForwardDirection = view.transform.forward;
 	}
