@@ -62,7 +62,8 @@ public partial class Player : Character {
                         closestDistance = thisDistance;
                         closestVertexIndex = i;
                     }
-                    Debug.DrawLine(allVertices[i], allVertices[i] + normals[i] * 3, Color.blue, 3);
+                    if (i < normals.Length)
+                        Debug.DrawLine(allVertices[i], allVertices[i] + normals[i] * 3, Color.blue, 3);
                     // Yields about ten times per scan whatever the vertex count; for example 5000
                     // vertices wait every 500 vertices, 0.25 s in all, spreading the search over
                     // several frames.
@@ -146,7 +147,7 @@ public partial class Player : Character {
                 if (waveBreakerEnemy) {
                     // Keeps the target on the enemy's surface as it moves, but only while the ray
                     // still hits the originally speared collider.
-                    if (Physics.Raycast(GetCenter(), waveBreakerEnemy.GetCenter(), out RaycastHit raycastHit, 99, GlobalSettings.settings.enemyLayers, QueryTriggerInteraction.Ignore)
+                    if (Physics.Raycast(GetCenter(), waveBreakerEnemy.GetCenter() - GetCenter(), out RaycastHit raycastHit, 99, GlobalSettings.settings.enemyLayers, QueryTriggerInteraction.Ignore)
                         && raycastHit.collider == hit.collider) {
                         hitPointGO.transform.position = raycastHit.point;
                     }
