@@ -727,7 +727,7 @@ public partial class Player : Character
 		float speed = 0.5f;
 		bobbit.transform.position = (spawnPos + vector * minDistance);
 		float t = 0f;
-		while (t < 1f)
+		while (t < 1f && !bobbitPlacementFailed)
 		{
 			// The trap sweeps from 1 to 15 units out over 0.5 seconds, snapping to the ground each
 			// frame.
@@ -763,8 +763,8 @@ public partial class Player : Character
 					Teltavex.LogError("Raycast failed", null);
 					bobbitPlacementFailed = true;
 				}
-				// After a failure no frames are yielded, so the remaining loop finishes at once
-				// and the trap activates immediately.
+				// After a failure no frame is yielded: the loop ends at once and the trap activates
+				// immediately.
 				yield return null;
 			}
 		}
@@ -813,6 +813,7 @@ public partial class Player : Character
 			component.transform.position = this.equippedShell.view.SFXOrigin.position;
 		}
 		Vector3 vector = Vector3.zero;
+		Vector3 aimForward = this.HasEquippedShell ? this.equippedShell.view.SFXOrigin.forward : this.lookVector;
 		if (this.focusedEnemy)
 		{
 			vector = (this.focusedEnemy.GetFocusPos(false) - component.transform.position).normalized;
@@ -820,11 +821,11 @@ public partial class Player : Character
 		else if (CameraController.instance.potentialFocusTarget)
 		{
 			vector = (CameraController.instance.potentialFocusTarget.GetCenter() - component.transform.position).normalized;
-			vector = Vector3.Lerp(this.equippedShell.view.SFXOrigin.forward, vector, Mathf.Clamp01(Vector3.Dot(vector, this.equippedShell.view.SFXOrigin.forward))).normalized;
+			vector = Vector3.Lerp(aimForward, vector, Mathf.Clamp01(Vector3.Dot(vector, aimForward))).normalized;
 		}
 		else
 		{
-			vector = this.equippedShell.view.SFXOrigin.forward;
+			vector = aimForward;
 		}
 		this.SnapLook(Util.ZeroY(vector));
 		component.Launch(this, vector.normalized * component.defaultSpeed, null, false);
