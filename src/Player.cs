@@ -761,15 +761,15 @@ public partial class Player : Character {
     public int maxHealthyEggCount {
         get {
             int cur = CrabFile.current.inventoryData["Heartkelp Sprout"].amount;
-            // The sprout count is clamped to 0..7 here, e.g. 9 sprouts read flaskCount[7].
-            int max = stats.flaskCount[Mathf.Clamp(cur, 0, 7)];
+            // The sprout count is clamped to the flask table, e.g. 9 sprouts read its last entry.
+            int max = stats.flaskCount[Mathf.Clamp(cur, 0, stats.flaskCount.Length - 1)];
             return max;
         }
     }
     [Button]
     public void ResetDrink(){
-        // Uses the raw sprout count as the index with no clamp, unlike maxHealthyEggCount.
-        healthyEggCount = stats.flaskCount[CrabFile.current.inventoryData["Heartkelp Sprout"].amount];
+        // The sprout count is clamped to the flask table length before it is used as the index.
+        healthyEggCount = stats.flaskCount[Mathf.Clamp(CrabFile.current.inventoryData["Heartkelp Sprout"].amount, 0, stats.flaskCount.Length - 1)];
     }
 
     public void AddBarbedHooks(int amt) {
