@@ -260,7 +260,7 @@ public class PlayerLocationData : ScriptableObject
             // Any exception, such as a level missing from mssCollection, counts as invalid and
             // leads Init to reset the spawn.
             var mssCollection = GameManager.instance.mssCollection[currentLevel].Length;
-            return (mssIndex <= mssCollection) ? true : false;
+            return (mssIndex < mssCollection) ? true : false;
         }
         catch (Exception e)
         {
