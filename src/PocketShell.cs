@@ -38,8 +38,11 @@ public class PocketShell : StatusEffect {
         Transform t = shell.transform;
         t.SetParent(null);
         LevelDirector.instance.MoveObjectToGameScene(shell.gameObject);
-        // Needs player set by UpdateEffect; removal before any update leaves it null. The shell
+        // Uses the target as player when no update has set it yet. The shell
         // reappears 3 up and 2 across.
+        if (player == null) {
+            player = target as Player;
+        }
         Vector3 v = player.rb.position;
         v.y += 3;
         v.x += 2;
