@@ -52,6 +52,7 @@ public class PowerCableController : ProgressReaderBase
         }
         else
         {
+            mr.material.DOKill();
             mr.material.SetFloat("_Anim", 0f);
         }
 

@@ -58,6 +58,20 @@ namespace DG.Tweening
             tweens.Remove(t);
         }
 
+        internal static int KillTarget(object target)
+        {
+            int killed = 0;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.active && Equals(t.target, target))
+                {
+                    t.Kill();
+                    killed++;
+                }
+            }
+            return killed;
+        }
+
         static void Clear()
         {
             foreach (Tween t in tweens.ToArray())

@@ -70,6 +70,11 @@ namespace DG.Tweening
             return Tween(target, () => target.GetFloat(property), x => target.SetFloat(property, x), endValue, duration, Lerps.Float);
         }
 
+        public static int DOKill(this Material target)
+        {
+            return TweenManager.KillTarget(target);
+        }
+
         public static Tweener DOColor(this Material target, Color endValue, string property, float duration)
         {
             return Tween(target, () => target.GetColor(property), x => target.SetColor(property, x), endValue, duration, Lerps.Color);
