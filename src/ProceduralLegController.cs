@@ -207,6 +207,7 @@ public class ProceduralLegController : MonoBehaviour
             // default 10 a 90 degree per second turn reads as 9.
             c.angularVelocityMagnitude = Vector3.Angle(c.cachedSelfTransform.forward, c.oldForward) * (0.01f * c.angularVelocityPower) / Time.deltaTime;
         }
+        c.oldForward = c.cachedSelfTransform.forward;
         // The bob phase advances with speed, or a quarter of the turn rate if that is larger, so a
         // body standing still does not bob.
         float undulationWeight = Time.deltaTime * Mathf.Max(c.velocityMagnitude, c.angularVelocityMagnitude * 0.25f) * c.undulationSpeed;
@@ -472,7 +473,7 @@ public class ProceduralLegController : MonoBehaviour
             return;
         }
 
-        Transform[] legs = cachedSelfTransform.GetComponentsInChildren<Transform>();
+        Transform[] legs = transform.GetComponentsInChildren<Transform>();
         for (int i = 1; i < legs.Length; i++)
         {
             // Index 0 is this transform itself and must survive.
@@ -550,18 +551,18 @@ public class ProceduralLegController : MonoBehaviour
                 Vector3 averageNormal = Vector3.zero;
                 for (int i = 0; i < legsLeft.Length; i++)
                 {
-                    // Each left leg is paired with the right leg at the mirrored index; pairs with
-                    // rightIndex 0 are never stepped or used for tilt by this loop.
+                    // Each left leg is paired with the right leg at the mirrored index; pairs whose
+                    // rightIndex is out of range are not stepped or used for tilt by this loop.
                     int rightIndex = legsRight.Length - i - 1;
                     if (velocityMagnitude > 0.1f || angularVelocityMagnitude > 0.1f)
                     {
                         ProceduralLeg.LerpLeg(legsLeft[i]);
-                        if (rightIndex > 0 && rightIndex < legsRight.Length)
+                        if (rightIndex >= 0 && rightIndex < legsRight.Length)
                         {
                             ProceduralLeg.LerpLeg(legsRight[rightIndex]);
                         }
                     }
-                    if (rightIndex > 0 && rightIndex < legsRight.Length)
+                    if (rightIndex >= 0 && rightIndex < legsRight.Length)
                     {
                         if (legsLeft[i].grounded && legsRight[legsRight.Length - i - 1].grounded)
                         {
