@@ -68,8 +68,7 @@ public class ProgressReaderAnimator : ProgressReaderBase
     {
         if (!anim)
         {
-            anim = GetComponent<Animator>();
-            anim.SetBool("Unlocked", active);
+            GetComponent<Animator>().SetBool("Unlocked", active);
             return;
         }
         anim.SetBool(animBool, active);
