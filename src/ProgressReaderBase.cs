@@ -59,8 +59,8 @@ public class ProgressReaderBase : ReaderBase {
     public SaveStateInteractableEntity choiceOverrideInteractable;
 
     /// <summary>
-    /// Prefers the override interactable's choice. UpdateState in this class still reads the local
-    /// field, though subclasses may use this property.
+    /// Prefers the override interactable's choice. UpdateState in this class reads this property,
+    /// and subclasses may use it too.
     /// </summary>
     public ChoiceEnum myChoice
     {
@@ -107,7 +107,7 @@ public class ProgressReaderBase : ReaderBase {
     /// </summary>
     public virtual void UpdateState(ProgressData data)
     {
-        if (data[ParseChoice(choice)].unlocked || forceUnlock) {
+        if (data[ParseChoice(myChoice)].unlocked || forceUnlock) {
             if (delayActivate) {
                 delayActivate = false;
             }
@@ -127,7 +127,7 @@ public class ProgressReaderBase : ReaderBase {
     [Button]
     public void TestParse() {
         var data = GameManager.instance.activeCrabfile.progressData;
-        var flag = data[ParseChoice(choice)];
+        var flag = data[ParseChoice(myChoice)];
         CheckProgressData(GameManager.instance.activeCrabfile.progressData);
         print(flag.name + " and its status is: " + flag.unlocked);
     }
