@@ -493,7 +493,7 @@ public static class PromptManager
         while (originalString.Contains("<["))
         {
             int indexOfStartTag = originalString.IndexOf("<[");
-            int indexOfTint = originalString.ToLower().IndexOf("tint=");
+            int indexOfTint = originalString.ToLower().IndexOf("tint=", indexOfStartTag);
 
             originalString = originalString.Remove(indexOfStartTag, 1);
 
@@ -501,7 +501,7 @@ public static class PromptManager
             {
                 if (originalString[i] == '>')
                 {
-                    if (indexOfTint != -1) // We have a tint, remove the tint instead
+                    if (indexOfTint != -1 && indexOfTint <= i) // We have a tint, remove the tint instead
                     {
                         originalString = originalString.Remove(indexOfTint - 1, i - indexOfTint + 2);
                     }
@@ -617,11 +617,11 @@ public static class PromptManager
                 int index = actionToIndex[name];
                 bool isAxis = false;
                 // buttonMap is the object that stores pretty much all the info we need to translate the action to a name for Rewired to know which button the move is
-                ActionElementMap inputMap = inputPlayer.controllers.maps.GetFirstButtonMapWithAction(ControllerType.Joystick, 0, index);
+                ActionElementMap inputMap = currentPlatform == Platform.PC ? null : inputPlayer.controllers.maps.GetFirstButtonMapWithAction(ControllerType.Joystick, 0, index);
                 // Lookup order is joystick button, then joystick axis, then keyboard, then mouse.
                 // The first map found wins, so a pad binding beats a keyboard one for the same
-                // action.
-                if (inputMap == null)
+                // action, except on PC where joystick maps are skipped.
+                if (inputMap == null && currentPlatform != Platform.PC)
                 {
                     inputMap = inputPlayer.controllers.maps.GetFirstAxisMapWithAction(ControllerType.Joystick, index);
                     isAxis = true;
