@@ -21,7 +21,7 @@ public class RespawnZone : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            SetRespawnZone(true);
+            SetRespawnZone(false);
         }
     }
 
