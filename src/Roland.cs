@@ -78,7 +78,7 @@ public class Roland : Crab
         // 1.
         velocityZ = Mathf.Lerp(velocityZ, Mathf.Clamp01((velZInCrabSpace - 1f) * velocityZScale), Time.deltaTime * 5f);
         float velXInCrabSpace = transform.InverseTransformVector(rb.velocity).x;
-        velocityX = Mathf.Lerp(velocityX, Mathf.Clamp((velXInCrabSpace - 1f) * velocityXScale, -1f, 1f), Time.deltaTime * 10f);
+        velocityX = Mathf.Lerp(velocityX, Mathf.Clamp(velXInCrabSpace * velocityXScale, -1f, 1f), Time.deltaTime * 10f);
 
         // Added after the Lerp, so turning raises the run speed on top of forward speed and can
         // push it above 1.
