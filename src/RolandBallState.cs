@@ -84,11 +84,11 @@ public class RolandBallState : EnemyState
 
     protected override IEnumerator UpdateStateRoutine()
     {
-        // With no bumpers the state exits, but the routine keeps running afterwards; selection
-        // then falls back to rolling at the player or forward.
+        // With no bumpers the state exits and the routine ends here.
         if (Bumper.allBumpers.Count == 0)
         {
             ExitState();
+            yield break;
         }
         
         roland.view.anim.ResetTrigger("EndRoll");
@@ -290,7 +290,7 @@ public class RolandBallState : EnemyState
                 if (Vector3.Angle(forwardVector, enemy.vectorToTeltavexTarget) > minAngle) continue;
                 
                 // Valid bumper found
-                minAngle = bumperAngle;
+                minAngle = Vector3.Angle(forwardVector, enemy.vectorToTeltavexTarget);
                 targetBumper = bumper;
                 foundBumper = true;
             }
