@@ -37,7 +37,7 @@ public class RotationStepper : MonoBehaviour
                 {
                     // Flips sign every whole unit of phase, so one full back-and-forth takes
                     // 2/Frequency seconds.
-                    transform.rotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Repeat(m_phase, 2.0f) < 1.0f ? -25.0f : 25.0f);
+                    transform.rotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Repeat(m_phase, 2.0f) < 1.0f ? -Angle : Angle);
                     break;
                 }
 
