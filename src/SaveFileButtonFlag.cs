@@ -251,6 +251,7 @@ public class SaveFileButtonFlag : ButtonFlag, ISelectHandler, IPointerEnterHandl
 
   public void IsDeletionMode(bool deletionMode) {
     this.deletionMode = deletionMode;
+    deleteButtonFillAmount = 0;
     // Empty slots can't be clicked in deletion mode because there is nothing to delete.
     if (isNewGame)
       button.interactable = !deletionMode;
@@ -328,8 +329,8 @@ public class SaveFileButtonFlag : ButtonFlag, ISelectHandler, IPointerEnterHandl
 
     loadFill.fillAmount = deleteButtonFillAmount;
 
-    // Fill stays at 1 after a delete, so the loop does not restart until deletion mode is left and
-    // the fill resets.
+    // A delete reapplies deletion mode, which resets the fill, so a new full hold is needed before
+    // the next delete.
     if (deleteButtonFillAmount >= 1) {
       AudioManager.StopLoop("UI/Tutorial/UI_Tutorial_Accept", transform, STOP_MODE.ALLOWFADEOUT);
       loopInstanceExists = false;

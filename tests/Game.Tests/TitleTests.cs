@@ -120,6 +120,14 @@ public class TitleTests : GameTest
         Assert.True(slot.newGame.activeSelf);
         Assert.Null(menu.loadedFiles[0]);
         Assert.True(File.Exists(BootTests.DataPath("Save2/SaveFile_1.CRAB")));
+
+        GUIManager.uiInputPlayer.Release("UIConfirm");
+        BootTests.WriteSave(0, BootTests.StarterFile());
+        menu.LoadSaveSlot(0);
+        menu.SwapDeletionMode();
+        menu.SwapDeletionMode();
+        EngineLoop.Frames(5, 0.02f);
+        Assert.True(File.Exists(BootTests.DataPath("Save1/SaveFile_0.CRAB")));
     }
 
     [Fact]
