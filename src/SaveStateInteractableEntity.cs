@@ -73,7 +73,7 @@ public class SaveStateInteractableEntity : InteractableEntity {
             AudioManager.PlayOneShot("WeaponImpact", e.contactPoint);
             CameraController.instance.Shake(1f);
             ParticleManager.instance.SpawnHitEnemy(e.contactPoint,
-                GetCenter() - e.source.GetCenter() + Vector3.up);
+                GetCenter() - (e.source ? e.source.GetCenter() : e.contactPoint) + Vector3.up);
         }
 
         if (e.source) e.source.OnSuccessfulHit(e);
