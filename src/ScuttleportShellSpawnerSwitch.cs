@@ -34,8 +34,8 @@ public class ScuttleportShellSpawnerSwitch : InteractableEntity
 
         AudioManager.PlayOneShot("WeaponImpact", e.contactPoint);
         CameraController.instance.Shake(1);
-        // Uses e.source before the null check below, so a null source would throw here.
-        ParticleManager.instance.SpawnHitEnemy(e.contactPoint, GetCenter() - e.source.GetCenter() + Vector3.up);
+        // Points the particles away from the source when there is one, otherwise straight up.
+        ParticleManager.instance.SpawnHitEnemy(e.contactPoint, (e.source ? GetCenter() - e.source.GetCenter() : Vector3.zero) + Vector3.up);
         shellSpawner.TrySpawnShell();
         animator.SetTrigger("Flip");
 
