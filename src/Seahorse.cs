@@ -67,7 +67,7 @@ public class Seahorse : Crab
         if(index == 1)
         {
             //Hop when exhaling
-            if(Physics.Linecast(arrowSpawnPoint.transform.position, teltavexTarget.GetCenter(), GlobalSettings.settings.environmentLayers, QueryTriggerInteraction.Ignore))
+            if(teltavexTarget && Physics.Linecast(arrowSpawnPoint.transform.position, teltavexTarget.GetCenter(), GlobalSettings.settings.environmentLayers, QueryTriggerInteraction.Ignore))
             {
                 rb.AddForce(Vector3.up * hopForce, ForceMode.VelocityChange);
             }
