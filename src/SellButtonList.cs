@@ -149,7 +149,7 @@ public class SellButtonList : PagedButtonList
         }
 
         // The first spawned button gets focus when the list opens.
-        if (!isEmpty)
+        if (listElements.Count > 0)
         {
             _startingSelectedObject = listElements[0];
         }
