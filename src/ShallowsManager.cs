@@ -26,7 +26,7 @@ public class ShallowsManager : MonoBehaviour
         try
         {
             var mus = progressData[ProgressData.ShallowsProgress.JumpedOnPipe].unlocked;
-            AudioManager.SetParameter("musicHardCut", 1);
+            if (mus) AudioManager.SetParameter("musicHardCut", 1);
         }
         catch (System.Exception e)
         {
