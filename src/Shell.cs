@@ -340,8 +340,10 @@ public class Shell : InteractableEntity, ISpawned, GameManager.ICullable
 
         shellHitbox.transform.position = GetCenter();
 
+        PhysicMaterial[] originalMaterials = new PhysicMaterial[_physicalColliders.Length];
         for (int i = 0; i < _physicalColliders.Length; i++)
         {
+            originalMaterials[i] = _physicalColliders[i].sharedMaterial;
             // Reading .material gives this collider its own material instance, so shared physics
             // materials are left untouched.
             _physicalColliders[i].material.bounceCombine = PhysicMaterialCombine.Maximum;
@@ -365,8 +367,8 @@ public class Shell : InteractableEntity, ISpawned, GameManager.ICullable
         for (int i = 0; i < _physicalColliders.Length; i++)
         {
             _physicalColliders[i].material.bounceCombine = PhysicMaterialCombine.Average;
-            // Drops the per-collider instance made above.
-            _physicalColliders[i].material = null;
+            // Drops the per-collider instance made above and restores the original material.
+            _physicalColliders[i].sharedMaterial = originalMaterials[i];
         }
 
         while (t < 1)
