@@ -109,14 +109,19 @@ public class ShellPile : Enemy
         // Kinematic for the first 0.1 s so the new shell is not pushed by the pile's colliders
         // before it is moved above them.
         tempShell.rb.isKinematic = true;
+        yield return tempShell.StartCoroutine(LaunchShell(tempShell, transform.position, transform.parent));
+    }
+
+    private IEnumerator LaunchShell(Shell tempShell, Vector3 pilePosition, Transform pileParent)
+    {
         yield return new WaitForSeconds(0.1f);
-        tempShell.transform.parent = transform.parent;
+        tempShell.transform.parent = pileParent;
 
         tempShell.showInteractableIndicator = true;
         tempShell.blockInteraction = false;
         // Moved 3 units above the pile before physics resumes so the launch does not start inside
         // the pile.
-        tempShell.transform.position = new Vector3(transform.position.x, transform.position.y + 3f, transform.position.z);
+        tempShell.transform.position = new Vector3(pilePosition.x, pilePosition.y + 3f, pilePosition.z);
 
         tempShell.rb.isKinematic = false;
 
