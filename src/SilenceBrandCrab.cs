@@ -68,16 +68,16 @@ public class SilenceBrandCrab : Crab
         {
             //Imperfect targeting code
             Vector3 delta = (teltavexTarget.GetCenter() - imperfectTargetPosition) * 3f;
-            // Heading turns at most homingRotationSpeed degrees per step, so fast sidesteps leave
+            // Heading turns at most homingRotationSpeed degrees per second, so fast sidesteps leave
             // the beam behind.
-            moveTowardPlayerVelocity = Vector3.RotateTowards(moveTowardPlayerVelocity, delta, Mathf.Deg2Rad * homingRotationSpeed * Time.fixedDeltaTime, 0);
+            moveTowardPlayerVelocity = Vector3.RotateTowards(moveTowardPlayerVelocity, delta, Mathf.Deg2Rad * homingRotationSpeed * Time.deltaTime, 0);
             float forwardDistant = Mathf.Clamp01(delta.magnitude) + 0.1f;
-            imperfectTargetPosition += moveTowardPlayerVelocity * targetFollowPlayerMagnitude * forwardDistant;
+            imperfectTargetPosition += moveTowardPlayerVelocity * targetFollowPlayerMagnitude * forwardDistant * (Time.deltaTime / Time.fixedDeltaTime);
 
             // The arm stops tracking the target while holding it.
             if(grabbedEntity != teltavexTarget)
             {
-                armAimTransform.position = Vector3.Lerp(armAimTransform.position, teltavexTarget.GetCenter(), 10f * Time.fixedDeltaTime * armConstraint.data.hintWeight);
+                armAimTransform.position = Vector3.Lerp(armAimTransform.position, teltavexTarget.GetCenter(), 10f * Time.deltaTime * armConstraint.data.hintWeight);
             }
 
             Vector3 rayDir = (imperfectTargetPosition - laserRaycastTransform.transform.position).normalized;
@@ -87,7 +87,7 @@ public class SilenceBrandCrab : Crab
                 rayDir = Vector3.RotateTowards(beamAimForwardTransform.forward, rayDir, Mathf.Deg2Rad * beamAimMaxAngle, 0);
             }
 
-            lerpedRaycastDir = Vector3.Lerp(lerpedRaycastDir, rayDir, Time.fixedDeltaTime * 5);
+            lerpedRaycastDir = Vector3.Lerp(lerpedRaycastDir, rayDir, Time.deltaTime * 5);
             // A sphere of radius 1 is cast against environment layers only; with no hit the beam
             // runs to maxLaserDistance.
             bool sphereCast = Physics.SphereCast(laserRaycastTransform.transform.position, 1, lerpedRaycastDir, out hitInfo, maxLaserDistance, GlobalSettings.settings.environmentLayers.value);
