@@ -17,9 +17,14 @@ public class SlowZoomWhileTeltavex : MonoBehaviour
 
 	void Update()
     {
-        // Removes only this component once the enemy is gone.
+        // Removes this component and any zoom it added once the enemy is gone.
         if(!enemy)
 		{
+			if(teltavex)
+			{
+				CameraController.instance.RemoveZoomInstance(zoomInstance);
+				teltavex = false;
+			}
 			Destroy(this);
 			return;
 		}
