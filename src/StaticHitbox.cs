@@ -335,6 +335,9 @@ public class StaticHitbox : MonoBehaviour
     void OnDisable()
     {
         hitboxEnabled = false;
+
+        hitEntities.Clear();
+        ActiveStaticHitboxes.Remove(this);
     }
 
     /// <summary>
