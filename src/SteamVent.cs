@@ -75,7 +75,7 @@ public class SteamVent : MonoBehaviour
 
             if (activated)
             {
-                AudioManager.StopLoop("Environment/WaterJet", audioSourceTF);
+                AudioManager.StopLoop(audioReference, audioSourceTF);
                 for (int i = 0; i < particles.Length; i++)
                 {
                     particles[i].Stop();
