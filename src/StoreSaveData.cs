@@ -41,6 +41,7 @@ public class StoreSaveData : ScriptableObject
 		public SaveShopData(ShopID s)
 		{
 			shopId = s;
+			sales = new List<SaleData>();
 		}
 
 		/// <summary>
