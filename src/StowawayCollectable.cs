@@ -51,12 +51,15 @@ public class StowawayCollectable : CollectableItemData
 			endedWhite = true;
 		}
 
-		// Replace swaps every "#" on the first pass, so only the first mod's value ever appears; a
+		// Each mod fills the next "#" in order, so every mod's value appears; a
 		// value of 0.15 shows as "+15% ".
 		for (int i = 0; i < modList.Length; i++)
 		{
-			descString = descString.Replace(
-				"#",
+			int hashIndex = descString.IndexOf('#');
+			if (hashIndex < 0)
+				break;
+			descString = descString.Remove(hashIndex, 1).Insert(
+				hashIndex,
 				(modList[i].modValue >= 0f ? "+" : "") + Mathf.RoundToInt(modList[i].modValue * 100f) + "% ");
 		}
 		
