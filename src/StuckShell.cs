@@ -19,6 +19,7 @@ public class StuckShell : Enemy
     [BoxGroup("Stuck Shell")][Range(0, 100)] public float spawnTorque = 45;
     
     bool enableShell;
+    bool releasing;
     
     [BoxGroup("Stuck Shell")]
     public GameObject breakParticle;
@@ -110,6 +111,8 @@ public class StuckShell : Enemy
             yield break;
         }
 
+        releasing = true;
+
         // Re-parented to the pile's parent so the shell survives when BreakPile destroys this
         // object.
         yield return new WaitForSeconds(0.1f);
@@ -138,6 +141,10 @@ public class StuckShell : Enemy
     public override void Die(HitEvent killEvent)
     {
         state = CHARACTERSTATE.Dead;
+        if (releasing)
+        {
+            return;
+        }
         BreakPile();
     }
 
