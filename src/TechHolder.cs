@@ -87,8 +87,7 @@ public class TechHolder : MonoBehaviour
                 consumed = true;
                 break;
             case TechHolder.ShellTech.SummonShell:
-                SummonShell();
-                consumed = true;
+                consumed = SummonShell();
                 break;
             case TechHolder.ShellTech.Bubbly:
                 Bubbly();
