@@ -63,7 +63,7 @@ public class TerrainDetector : MonoBehaviour
         int index = -1;
         // Starting max at 0 means a point where every layer weight is 0 returns -1.
         float max = 0;
-        if (splatmapData != null)
+        if (splatmapData != null && GetTerrainUnderPlayer() != null)
         {
             // The splatmap is [height, width, layers], so dividing its length by the pixel count
             // gives the layer count.
@@ -72,8 +72,8 @@ public class TerrainDetector : MonoBehaviour
             {
                 int y = (int)coord.z;
                 int x = (int)coord.x;
-                // Negative coordinates are not rejected here, only ones past the upper bounds.
-                if (y < splatmapData.GetLength(0) && x < splatmapData.GetLength(1) && i < splatmapData.GetLength(2) && max < splatmapData[y, x, i])
+                // Coordinates outside the splatmap bounds are rejected here.
+                if (y >= 0 && x >= 0 && y < splatmapData.GetLength(0) && x < splatmapData.GetLength(1) && i < splatmapData.GetLength(2) && max < splatmapData[y, x, i])
                 {
                     index = i;
                     max = splatmapData[y, x, i];
