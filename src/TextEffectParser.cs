@@ -45,6 +45,7 @@ public class TextEffectParser
 			if (ParseCloseTag(closeTag, sourceText, out closeIndex))
 			{
 				sourceText = sourceText.Remove(closeIndex, closeTag.Length);
+				DeincrementExistingTags(closeIndex, closeTag.Length);
 
 
 				// Indices are in the stripped text: "a[j]bc[/j]" becomes "abc" with start 1 and
@@ -106,6 +107,9 @@ public class TextEffectParser
 			if (currentTags[i].startIndex > startIndex)
 			{
 				currentTags[i].startIndex -= count;
+			}
+			if (currentTags[i].endIndex > startIndex)
+			{
 				currentTags[i].endIndex -= count;
 			}
         }
