@@ -51,8 +51,7 @@ public class Topoda : Crab
     }
 
     /// <summary>
-    /// Creates one empty node per generated point but never moves it to that point, so every node
-    /// sits at the world origin.
+    /// Creates one empty node per generated point and places it at that point.
     /// </summary>
     void GenerateTransforms()
     {
@@ -63,6 +62,7 @@ public class Topoda : Crab
         for (int i = 0; i < positions.Count; i++)
         {
             GameObject node = new GameObject("PatrolNode " + i);
+            node.transform.position = positions[i];
             patrolNodes.Add(node.transform);
         }
     }
