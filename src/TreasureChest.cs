@@ -23,8 +23,8 @@ public class TreasureChest : InteractableEntity
 	public GameObject shell;
 
 	/// <summary>
-	/// The item must be a child of itemHolder. Without an item, saveState stays null and the check
-	/// below would throw.
+	/// The item must be a child of itemHolder. Without an item, saveState stays null and the holder
+	/// is treated as not taken.
 	/// </summary>
 	protected override void Start()
 	{
@@ -36,11 +36,14 @@ public class TreasureChest : InteractableEntity
 			item.transform.localPosition = Vector3.zero;
 			item.raycastToGround = false;
 			saveState = item.GetComponent<SaveStateKillableEntity>();
-			saveState.LoadFromFile();
+			if ((bool)saveState)
+			{
+				saveState.LoadFromFile();
+			}
 		}
 		// A holder whose item was not taken before is hidden until the chest opens; if it was
 		// taken, it stays visible.
-		if ((bool)itemHolder && !saveState.killedPreviously)
+		if ((bool)itemHolder && (!saveState || !saveState.killedPreviously))
 		{
 			itemHolder.SetActive(value: false);
 		}
