@@ -64,8 +64,8 @@ public class TutorialTriggerZone : TriggerZone
 
 		if (!seen)
 		{
-			// The seen-check uses tutorial, not showstopper, so the two entries should match.
-			if (hasShowstopper && !CrabFile.IsTutorialSeen(tutorial.ToString(), false))
+			// The seen-check uses the showstopper's own seen flag.
+			if (hasShowstopper && !CrabFile.IsTutorialSeen(showstopper.ToString(), false))
 			{
 				TutorialPopup.ActivatePopUp(showstopper, 0, false, false, false);
 				yield return null;
