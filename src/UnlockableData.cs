@@ -87,6 +87,8 @@ public class UnlockableData : ScriptableObject
 			WorldSkill newSkill = new WorldSkill(e);
 			worldSkills.Add(newSkill);
 		}
+
+		RegenerateDictionaries();
 	}
 
 	//Add a skill for every unlock/upgrade that is missing from the lists
