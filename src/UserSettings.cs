@@ -374,15 +374,15 @@ public class UserSettings {
             try
             {
                 StreamReader reader = new StreamReader(MAINPATH);
-                var jObj = JObject.Parse(reader.ReadToEnd());
+                var mainText = reader.ReadToEnd();
+                reader.Close();
+                var jObj = JObject.Parse(mainText);
                 var dict = jObj.ToObject<Dictionary<string, int>>();
                 // A file holding JSON null leaves the existing table unchanged.
                 if (dict != null)
                 {
                     current.valueTable =  dict;
                 }
-
-                reader.Close();
                 
                 
                 // The mapping table is replaced only when the main settings file exists and
@@ -390,15 +390,15 @@ public class UserSettings {
                 if (loadRewired && File.Exists(REWIREDPATH))
                 {
                     StreamReader controllerReader = new StreamReader(REWIREDPATH);
-                    var jObjRewired = JObject.Parse(controllerReader.ReadToEnd());
+                    var rewiredText = controllerReader.ReadToEnd();
+                    controllerReader.Close();
+                    var jObjRewired = JObject.Parse(rewiredText);
                     
                     var dictRewired = jObjRewired.ToObject<Dictionary<string, string>>();
                     if (dictRewired != null)
                     {
                         current.controllerMapTable = dictRewired;
                     }
-                    
-                    controllerReader.Close();
 
                         // Rewired's data store may not exist yet, so loading is deferred to a
                         // coroutine that polls for it.
