@@ -172,7 +172,7 @@ public class Voltai : Enemy
     {
         // Refills the bag before removing currentPosition, so the current spot is never drawn
         // twice in a row.
-        if (possiblePositions.Count == 0)
+        if (possiblePositions.Count == 0 || (possiblePositions.Count == 1 && possiblePositions.Contains(currentPosition)))
         {
             possiblePositions = new List<int>() { 0, 1, 2, 3 };
         }
