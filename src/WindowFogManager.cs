@@ -28,11 +28,11 @@ public class WindowFogManager : MonoBehaviour
 			LOD[] lODs = array[i].GetComponent<LODGroup>().GetLODs();
 			if (flag)
 			{
-				lODs[0].renderers[0].material = onOpaqueMaterial;
+				lODs[0].renderers[0].sharedMaterial = onOpaqueMaterial;
 			}
 			else
 			{
-				lODs[0].renderers[0].material = offOpaqueMaterial;
+				lODs[0].renderers[0].sharedMaterial = offOpaqueMaterial;
 			}
 		}
 	}
