@@ -30,6 +30,8 @@ public class YesNoMenuWindow : MenuWindow
     public static int elapsedTime;
     float timer;
     public static int displayTime;
+    UnityAction lastYesListener;
+    UnityAction lastNoListener;
 
     
 
@@ -47,11 +49,21 @@ public class YesNoMenuWindow : MenuWindow
         OpenWithButton();
         elapsedTime = 0;
         timer = Time.unscaledTime;
-        // Listeners are added on each open and never removed here, so reopening with listeners
-        // stacks them.
+        // Listeners from the previous open are removed before the new ones are added.
+        ClearLastListeners();
         if (yesEventListener != null) { yesEvent.AddListener(yesEventListener); }
         if (noEventListener != null) { NoEvent.AddListener(noEventListener); }
+        lastYesListener = yesEventListener;
+        lastNoListener = noEventListener;
 
+    }
+
+    private void ClearLastListeners()
+    {
+        if (lastYesListener != null) { yesEvent.RemoveListener(lastYesListener); }
+        if (lastNoListener != null) { NoEvent.RemoveListener(lastNoListener); }
+        lastYesListener = null;
+        lastNoListener = null;
     }
 
     protected override void Update()
