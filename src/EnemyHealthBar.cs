@@ -50,7 +50,7 @@ public class EnemyHealthBar : UIBar
   public virtual void Initialize(Entity e)
   {
     this.entity = e;
-    ((Object) this.gameObject).name = "EnemyHealthBar " + ((Object) e.gameObject).name;
+    this.gameObject.name = "EnemyHealthBar " + e.gameObject.name;
     this.maxAmount = (int)e.startingHealth;
     // A fixed lerp offset of 10 health points as a fraction of max; with 200 starting health this
     // is 0.05.
@@ -60,10 +60,10 @@ public class EnemyHealthBar : UIBar
     this.SetAmount((int)e.startingHealth);
     // Bars start hidden and stay so until something else activates them.
     this.gameObject.SetActive(false);
-    if ((bool) (Object) this.debugText)
-      ((Component) this.debugText).gameObject.SetActive(false);
-    if ((bool) (Object) this.debugPoiseText)
-      ((Component) this.debugPoiseText).gameObject.SetActive(false);
+    if (this.debugText)
+      this.debugText.gameObject.SetActive(false);
+    if (this.debugPoiseText)
+      this.debugPoiseText.gameObject.SetActive(false);
     // Poise display only works for enemies; other entities leave enemy null and UpdatePoise
     // returns early.
     if (!(e is Enemy enemy))
@@ -73,18 +73,18 @@ public class EnemyHealthBar : UIBar
 
   protected void UpdatePoise()
   {
-    if (!(bool) (Object) this.enemy || this.enemy.dead)
+    if (!this.enemy || this.enemy.dead)
       return;
     // Stored as damage taken, not poise left: 0 means untouched and 1 means fully broken. A max
     // poise of zero divides to infinity or NaN before the clamp.
     float num = 1f - Mathf.Clamp01(this.enemy.GetCurrentPoise() / this.enemy.GetMaxPoise());
     if ((double) num == 0.0)
     {
-      ((Component) this.poiseBuildupTF).gameObject.SetActive(false);
+      this.poiseBuildupTF.gameObject.SetActive(false);
     }
     else
     {
-      ((Component) this.poiseBuildupTF).gameObject.SetActive(true);
+      this.poiseBuildupTF.gameObject.SetActive(true);
       // Exact comparison is reliable here because Clamp01 returns exactly 1 for anything at or
       // above it.
       bool flag = (double) num == 1.0;
@@ -103,7 +103,7 @@ public class EnemyHealthBar : UIBar
         this.tweener = this.poiseBuildupTF.DOSizeDelta(new Vector2(this.poiseMaskWidth * num1, y), 0.3f);
         this.tweener.SetEase<Tweener>(Ease.OutCubic);
       }
-      else if (this.tweener == null || !((Tween) this.tweener).active)
+      else if (this.tweener == null || !this.tweener.active)
         this.poiseBuildupTF.sizeDelta = new Vector2(this.poiseMaskWidth * num1, y);
       // The outline pulses only while poise is fully broken; Abs of Sin keeps the gradient input
       // in 0 to 1.
@@ -116,43 +116,43 @@ public class EnemyHealthBar : UIBar
 
   public void PoiseBreak()
   {
-    ((Component) this.poiseBreakImage).gameObject.SetActive(true);
+    this.poiseBreakImage.gameObject.SetActive(true);
     // Resets alpha and scale first, so a repeat break restarts from a visible, unscaled image.
     Color color = this.poiseBreakImage.color;
     color.a = 1f;
     this.poiseBreakImage.color = color;
-    ((Component) this.poiseBreakImage).transform.localScale = Vector3.one;
+    this.poiseBreakImage.transform.localScale = Vector3.one;
     Sequence s = DOTween.Sequence();
     // Appended, so the fade runs first and the stretch follows, about one second in total before
     // the image hides.
-    s.Append((Tween) this.poiseBreakImage.DOFade(0.0f, 0.5f));
-    s.Append((Tween) ((Component) this.poiseBreakImage).transform.DOScale(new Vector3(1.2f, 2f, 1f), 0.5f));
+    s.Append(this.poiseBreakImage.DOFade(0.0f, 0.5f));
+    s.Append(this.poiseBreakImage.transform.DOScale(new Vector3(1.2f, 2f, 1f), 0.5f));
     s.SetEase<Sequence>(Ease.InOutSine);
     s.OnComplete<Sequence>(new TweenCallback(this.EndPoiseBreak));
   }
 
-  private void EndPoiseBreak() => ((Component) this.poiseBreakImage).gameObject.SetActive(false);
+  private void EndPoiseBreak() => this.poiseBreakImage.gameObject.SetActive(false);
 
   private void InitUmamiIcon(Entity e)
   {
     this.hasUmamiImage.SetActive(false);
     // The icon shows only for enemies with umami drops whose save-state child says they were not
     // killed before.
-    if (e is Enemy enemy && (bool) (Object) enemy && enemy.umamiDrops > 0)
+    if (e is Enemy enemy && enemy && enemy.umamiDrops > 0)
     {
-      SaveStateKillableEntity componentInChildren = ((Component) e).GetComponentInChildren<SaveStateKillableEntity>();
-      if ((bool) (Object) componentInChildren)
+      SaveStateKillableEntity componentInChildren = e.GetComponentInChildren<SaveStateKillableEntity>();
+      if (componentInChildren)
         this.hasUmamiImage.SetActive(!componentInChildren.killedPreviously);
     }
   }
 
   protected virtual void LateUpdate()
   {
-    if (!(bool) (Object) this.entity)
+    if (!this.entity)
     {
       // The bar removes itself once its entity is gone; OnDestroy then drops it from the shared
       // list.
-      Object.Destroy((Object) this.gameObject);
+      Object.Destroy(this.gameObject);
     }
     else
     {
@@ -162,10 +162,10 @@ public class EnemyHealthBar : UIBar
         this.SetAmount(this.entity.health, true, false);
         if (this.entity.dead)
         {
-          if ((bool) (Object) this.border)
-            ((Graphic) this.border).color = Color.Lerp(((Graphic) this.border).color, Color.clear, Time.deltaTime * 1.5f);
-          if ((bool) (Object) this.poiseBuildupTF)
-            ((Component) this.poiseBuildupTF).gameObject.SetActive(false);
+          if (this.border)
+            this.border.color = Color.Lerp(this.border.color, Color.clear, Time.deltaTime * 1.5f);
+          if (this.poiseBuildupTF)
+            this.poiseBuildupTF.gameObject.SetActive(false);
         }
       }
       this.UpdatePoise();
@@ -174,20 +174,20 @@ public class EnemyHealthBar : UIBar
 
   public override void SetAmount(int amount, bool showWarning = true)
   {
-    if ((bool) (Object) this.debugText && ((Component) this.debugText).gameObject.activeSelf)
+    if (this.debugText && this.debugText.gameObject.activeSelf)
       this.debugText.text = amount.ToString() + "/" + this.maxAmount.ToString();
     base.SetAmount(amount, showWarning);
   }
 
   protected virtual bool SetRectPosition()
   {
-    if ((double) Vector3.Distance(((Component) this.entity).transform.position, ((Component) CameraController.instance.cam).transform.position) > (double) this.cullDistance)
+    if ((double) Vector3.Distance(this.entity.transform.position, CameraController.instance.cam.transform.position) > (double) this.cullDistance)
     {
       // Out-of-range bars are parked far off screen instead of deactivated.
       this.rect.position = new Vector3(10000f, 0.0f, 0.0f);
       return false;
     }
-    this.rect.position = CameraController.instance.cam.WorldToScreenPoint((object) this.entity is Enemy ? ((Enemy) (object) this.entity).GetHealthBarPos() : this.entity.GetCenter());
+    this.rect.position = CameraController.instance.cam.WorldToScreenPoint(this.entity is Enemy ? ((Enemy) this.entity).GetHealthBarPos() : this.entity.GetCenter());
     // A negative z means the point is behind the camera, where the screen projection would mirror
     // the bar into view.
     if ((double) this.rect.position.z >= 0.0)

@@ -25,18 +25,18 @@ public class FightclubButtonList : PagedButtonList
     {
       EncounterData instance = ScriptableObject.CreateInstance<EncounterData>();
       instance.spawns.Add(new EncounterData.Spawn(enemyPrefab));
-      instance.displayName = ((Object) enemyPrefab).name;
-      ((Object) instance).name = ((Object) enemyPrefab).name;
+      instance.displayName = enemyPrefab.name;
+      instance.name = enemyPrefab.name;
       instance.description = "TEST GYM ONLY";
       this.encounterDatas.Add(instance);
     }
     foreach (EncounterData encounterData in this.encounterDatas)
     {
       ButtonFlag b = Object.Instantiate<ButtonFlag>(this.buttonPrefab);
-      ((Component) b).transform.SetParent(this.transform);
-      ((Component) b).transform.localScale = Vector3.one;
+      b.transform.SetParent(this.transform);
+      b.transform.localScale = Vector3.one;
       ((FightClubButtonFlag) b).Initialize(this, encounterData);
-      this.listElements.Add(((Component) b).GetComponent<Selectable>());
+      this.listElements.Add(b.GetComponent<Selectable>());
     }
     // With no encounters the starting selection stays unset.
     if (this.listElements.Count <= 0)
