@@ -60,7 +60,7 @@ public class Bumper : BouncyPlatform
             // The player hears the non-positional sound, except in cutscenes. Other entities and
             // cutscenes use the spatial sound at the entity.
             if (e is Player && !CameraController.instance.inCutscene) {
-                AudioManager.PlayOneShot(monoSFX, (GameObject)null);
+                AudioManager.PlayOneShot(monoSFX, null);
             }
             else {
                 AudioManager.PlayOneShot(spatialSFX, e.transform.position);

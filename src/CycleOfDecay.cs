@@ -75,8 +75,8 @@ public class CycleOfDecay : StatusEffect
         // Umami gained is five times the shell's remaining health, read before the shell is
         // removed.
         player.GainUmami(player.equippedShell.health * 5);
-        (player as Player).RemoveAndDestroyShell();
-        (player as Player).BreakShell();
+        player.RemoveAndDestroyShell();
+        player.BreakShell();
         player.CancelThrow(true);
         // Lock is cleared by the player after 0.1 seconds.
         player.Invoke("SetCycleLockFalse", 0.1f);

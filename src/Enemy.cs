@@ -978,7 +978,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		if(!stunned && coll.gameObject.CompareTag("Electric"))
 		{
 			Electrocute(1,true);
-			HitEvent hit = new HitEvent((Entity)this, null, 20f, 20 * coll.contacts[0].normal, transform.position, HITWEIGHT.Heavy, HitEvent.DAMAGETYPE.TRUE);
+			HitEvent hit = new HitEvent(this, null, 20f, 20 * coll.contacts[0].normal, transform.position, HITWEIGHT.Heavy, HitEvent.DAMAGETYPE.TRUE);
 			RegisterHitEvent(hit);
 		}
 	}

@@ -74,7 +74,7 @@ public class MoonHermit : HermitMimic
         // restart the routine.
         interacted = true;
         Player.singlePlayer.anim.Play("EnterMoonShellPetroch");
-        AudioManager.PlayOneShot("MSS/MSS_Enter", (GameObject)null, true);
+        AudioManager.PlayOneShot("MSS/MSS_Enter", null, true);
         // The player faces opposite the spawn point's forward while locked in the cutscene.
         CameraController.instance.LockPlayer(playerSpawnTransform.position, Util.ZeroY(Quaternion.Euler(0, 180, 0)*playerSpawnTransform.forward));
         CameraController.instance.StartCutscene(cutsceneCameraTransform, 0.6f, true, DG.Tweening.Ease.InOutCubic, true);

@@ -443,7 +443,7 @@ public partial class Player : Character
 		}
 		else if (CameraController.instance.potentialFocusTarget)
 		{
-			AutoAim(CameraController.instance.potentialFocusTarget as Entity);
+			AutoAim(CameraController.instance.potentialFocusTarget);
 		}
 	}
 
@@ -453,7 +453,7 @@ public partial class Player : Character
 
 		if (breakable)
 		{
-			AutoAim(breakable as Entity);
+			AutoAim(breakable);
 		}
 		else
 		{
@@ -494,7 +494,7 @@ public partial class Player : Character
 			}
 			else if (CameraController.instance.potentialFocusTarget)
 			{
-				focusTarget = (Entity)CameraController.instance.potentialFocusTarget;
+				focusTarget = CameraController.instance.potentialFocusTarget;
 			}
 
 			if (focusTarget)

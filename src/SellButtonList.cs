@@ -159,7 +159,7 @@ public class SellButtonList : PagedButtonList
 
     public virtual void SpawnCapsule(ShopItem item)
     {
-        ButtonFlag buttonCap = Instantiate(buttonPrefab) as ButtonFlag;
+        ButtonFlag buttonCap = Instantiate(buttonPrefab);
         buttonCap.transform.SetParent(listTransform);
         buttonCap.transform.localScale = Vector3.one;
 

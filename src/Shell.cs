@@ -510,7 +510,7 @@ public class Shell : InteractableEntity, ISpawned, GameManager.ICullable
         if
         (
             Player.singlePlayer != null && Player.singlePlayer.HasEquippedShell &&
-            (Shell)Player.singlePlayer.equippedShell == this
+            Player.singlePlayer.equippedShell == this
         )
         {
             Player.singlePlayer.equippedShell = null;
@@ -796,7 +796,7 @@ public class Shell : InteractableEntity, ISpawned, GameManager.ICullable
     {
         if (spawnShellToWearOnDeath)
         {
-            Shell newShell = Instantiate(spawnShellToWearOnDeath, transform.position, transform.rotation) as Shell;
+            Shell newShell = Instantiate(spawnShellToWearOnDeath, transform.position, transform.rotation);
 
             if (wearing)
             {

@@ -79,7 +79,7 @@ public class ShellInsuranceButtonFlag : ShopButtonFlag
 		{
 			return;
 		}
-		this.shop.thumbnail.Set((CollectableItemData)this.shellCollectableData);
+		this.shop.thumbnail.Set(this.shellCollectableData);
 	}
 
 	[global::UnityEngine.Serialization.FormerlySerializedAs("inventoryShellData")]

@@ -42,7 +42,7 @@ public class ShellInsureShopButtonList : ShopButtonList
 
     public void SpawnCapsule(InventoryData.InventorySlot item)
     {
-        ButtonFlag buttonCap = Instantiate(buttonPrefab) as ButtonFlag;
+        ButtonFlag buttonCap = Instantiate(buttonPrefab);
         buttonCap.transform.SetParent(listTransform);
         buttonCap.transform.localScale = Vector3.one;
 

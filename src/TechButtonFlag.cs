@@ -70,7 +70,7 @@ public class TechButtonFlag : ButtonFlag
 
 	public void SetThumbnail()
 	{
-		this.techMenu.thumbnail.Set((CollectableItemData)this.adaptation);
+		this.techMenu.thumbnail.Set(this.adaptation);
 	}
 
 	private TechMenu techMenu;

@@ -41,7 +41,7 @@ public class TechSlotButtonFlag : ButtonFlag, ISelectHandler, IEventSystemHandle
 
 	public void SetThumbnail()
 	{
-		this.thumbnail.Set((CollectableItemData)this.data);
+		this.thumbnail.Set(this.data);
 	}
 
 	public override void OnSelect(BaseEventData eventData)

@@ -13,9 +13,8 @@ public class TerrainManager : MonoBehaviour
 
     void Start()
     {
-        var defaultProfile = 0;
         // Always applies profile index 0 at runtime.
-        SetProfile((int)defaultProfile);
+        SetProfile(0);
 
 
         // terrain is set by SetProfile and stays null when no Terrain component is found.

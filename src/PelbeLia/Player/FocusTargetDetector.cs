@@ -214,7 +214,7 @@ namespace PelbeLia.Player
 
 			T fallbackTarget = default;
 			// The current target must not be null, since its transform is read here.
-			var currentPosition = (Vector3)currentTarget.transform.position;
+			var currentPosition = currentTarget.transform.position;
 			foreach (var swapTarget in _validTargets)
 			{
 				if (swapTarget == currentTarget)
