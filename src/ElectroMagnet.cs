@@ -29,7 +29,7 @@ public class ElectroMagnet : MonoBehaviour
     /// </summary>
     void OnTriggerStay(Collider other)
     {
-        if(other.gameObject.layer == 8)
+        if(other.gameObject.layer == Player.LAYER)
         {
             Player.singlePlayer.anim.SetFloat(magneticString, 1f);
             GUIManager.instance.HUD.compassUnderMagnet = true;
@@ -64,7 +64,7 @@ public class ElectroMagnet : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        if(other.gameObject.layer == 8)
+        if(other.gameObject.layer == Player.LAYER)
         {
             if (colliders.Contains(other))
             {

@@ -1275,7 +1275,7 @@ public class Enemy : Character, IFocusTarget, GameManager.ICullable
 		{
 			for (int i = 0; i < physicalColliders.Length; i++)
 			{
-				if(physicalColliders[i] && physicalColliders[i].gameObject.layer == 9)
+				if(physicalColliders[i] && physicalColliders[i].gameObject.layer == LAYER)
 				{
 					physicalColliders[i].enabled = false;
 				}

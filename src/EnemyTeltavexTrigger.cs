@@ -9,7 +9,7 @@ public class EnemyTeltavexTrigger : MonoBehaviour
         if (!coll.isTrigger)
         {
             // Only non-trigger colliders on layer 8 count, and only while the player is alive.
-            if (coll.gameObject.layer == 8 && !Player.singlePlayer.dead)
+            if (coll.gameObject.layer == Player.LAYER && !Player.singlePlayer.dead)
             {
                 enemy.Teltavex();
                 // disableAfterTrigger is private and always true, so the trigger fires once.

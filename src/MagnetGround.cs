@@ -18,7 +18,7 @@ public class MagnetGround : MonoBehaviour
         if (!playedSound && pullRange.zooping)
         {
             // Only collisions on layer 8 play the sound.
-            if (collision.gameObject.layer == 8)
+            if (collision.gameObject.layer == Player.LAYER)
             {
                 playedSound = true;
                 AudioManager.PlayOneShot("Environment/Facilities_Magnet_Collide",

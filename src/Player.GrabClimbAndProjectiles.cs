@@ -259,7 +259,7 @@ public partial class Player : Character
 				this.CrashRolling(coll.GetContact(0).point, true);
 			}
 		}
-		if ((this.rolling || !this.onGround) && coll.gameObject.layer == 9 && this.attacking && this.anim.GetCurrentAnimatorStateInfo(0).IsName("PlungeTravel"))
+		if ((this.rolling || !this.onGround) && coll.gameObject.layer == Enemy.LAYER && this.attacking && this.anim.GetCurrentAnimatorStateInfo(0).IsName("PlungeTravel"))
 		{
 			this.anim.Play("PlungeLand");
 			this.velocity = Vector3.zero;
@@ -426,7 +426,7 @@ public partial class Player : Character
 		}
 		if (this.rolling || !this.onGround)
 		{
-			if (collision.gameObject.layer == 9)
+			if (collision.gameObject.layer == Enemy.LAYER)
 			{
 				List<Entity> list2;
 				if (!Entity.TryGetEntityFromCollider(collision.collider, out list2))

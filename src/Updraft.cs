@@ -26,7 +26,7 @@ public class Updraft : MonoBehaviour
 	private void OnTriggerStay(Collider other)
 	{
 		// This is kinda whatever, but we only want it to work when in the water and nothing else.
-		if (other.gameObject.layer == 8)
+		if (other.gameObject.layer == Player.LAYER)
 		{
 			if (!colliders.Contains(other))
 				colliders.Add(other);
@@ -62,7 +62,7 @@ public class Updraft : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		if (other.gameObject.layer == 8)
+		if (other.gameObject.layer == Player.LAYER)
 		{
 			Player.singlePlayer.anim.SetFloat("SwimSpeed", 1f);
 			
