@@ -34,10 +34,8 @@ public class MovingObjectSounds : MonoBehaviour
     private void OnEnable() {
         previousPosition = transform.position;
         frameEnabled = Time.frameCount;
-        // Starts the idle loop before sourceSpot falls back to this transform, so an unset
-        // sourceSpot is still null here.
-        AudioManager.StartLoop(idleLoop, sourceSpot);
         if (!sourceSpot) { sourceSpot = transform; }
+        AudioManager.StartLoop(idleLoop, sourceSpot);
     }
 
     private void OnDisable() {
