@@ -31,8 +31,8 @@ public class VoltaiMassager : VoltaiAppliance
     {
         this.voltai = voltai;
         yield return plug.StartCoroutine(plug.PlugInRoutine(voltai));
-        StartCoroutine(ShootRoutine());
         Plug();
+        StartCoroutine(ShootRoutine());
         // Unlike the hair dryer, this runs with no wait and no null check on the boss.
         voltai.GetComponent<BossBanter>().TryPlayOnAnimationTrigger(1);
         while (active)
