@@ -308,13 +308,13 @@ public class GroundDetector : MonoBehaviour
             
             int numHits = Physics.OverlapSphereNonAlloc(pos + offset, this.radius, this.terrainSphereResult, GlobalSettings.settings.groundLayers, QueryTriggerInteraction.Ignore);
 
-            // Only the first overlap slot is cleared; numHits, and so overlap, still counts a self
-            // collider.
+            // A self collider in the first overlap slot is cleared and no longer counted.
             if (runIgnoreSelfMethod)
             {
                 if(terrainSphereResult[0] != null && parentColliders.Contains(terrainSphereResult[0]))
                 {
                     terrainSphereResult[0] = null;
+                    numHits--;
                 }
             }
             

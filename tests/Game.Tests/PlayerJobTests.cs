@@ -90,6 +90,12 @@ public class PlayerJobTests : GameTest
     public void JumpRisesAndLandsBackOnTheFloor()
     {
         var player = PlayerRig.Build();
+        // A collider of the player's own on a ground layer, inside its ground detectors' spheres, which they ignore.
+        var feet = InLevel.Part(player.gameObject, "Feet");
+        feet.layer = 0;
+        feet.transform.localPosition = new Vector3(0.2f, -0.8f, 0);
+        feet.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        player.GetComponent<GroundDetector>().runIgnoreSelfMethod = player.gravityDetector.runIgnoreSelfMethod = true;
         EngineLoop.Frames(10, 0.02f);
 
         Pad.Tap("Jump");
