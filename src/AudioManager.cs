@@ -261,7 +261,7 @@ public class AudioManager {
         try {
             // Delegates to the object overload without a source, then moves the started instance
             // to the given position.
-            instance = PlayOneShotSource(path, null);
+            instance = PlayOneShotSource(path, null, forced);
             instance.set3DAttributes(RuntimeUtils.To3DAttributes(pos));
         } catch {
             return default;
@@ -669,7 +669,7 @@ public class AudioManager {
     /// </summary>
     protected static IEnumerator TurnOffCombatRoutine() {
         yield return new WaitForSeconds(1f);
-        if (combatAudioObjects.Count == 0) {
+        if (combatAudioObjects.TrueForAll(c => c == null || !c.gameObject.activeInHierarchy)) {
             TurnOffCombat();
         }
     }

@@ -82,4 +82,40 @@ public class AudioTests : GameTest
         Assert.Equal(coastal, AudioManager.ambienceInstance);
         Assert.True(Playing(coastal));
     }
+
+    [Fact]
+    public void HaltedEffectsRefuseOneShotsButAForcedOneStillPlays()
+    {
+        AudioManager.HaltEffects(true);
+        var refused = AudioManager.PlayOneShotSource("Player/Land/PlayerLand", Vector3.one);
+        var forced = AudioManager.PlayOneShotSource("Player/Land/PlayerLand", Vector3.one, true);
+        AudioManager.HaltEffects(false);
+
+        Assert.False(refused.isValid());
+        Assert.True(Playing(forced));
+    }
+
+    [Fact]
+    public void MovingObjectSwapsItsIdleLoopForItsMoveLoopWhileMovingAndStopsBothWhenDisabled()
+    {
+        var go = new GameObject("Platform");
+        go.SetActive(false);
+        var sounds = go.AddComponent<MovingObjectSounds>();
+        sounds.idleLoop = "Environment/Platform_Idle";
+        sounds.moveLoop = "Environment/Platform_Move";
+        go.SetActive(true);
+        Assert.True(AudioManager.LoopRunning("Environment/Platform_Idle", go.transform));
+
+        EngineLoop.Frames(12, 0.02f);
+        for (int i = 0; i < 3; i++)
+        {
+            go.transform.position += Vector3.forward * 0.1f;
+            EngineLoop.Frames(1, 0.02f);
+        }
+        Assert.True(AudioManager.LoopRunning("Environment/Platform_Move", go.transform));
+        Assert.False(AudioManager.LoopRunning("Environment/Platform_Idle", null));
+
+        go.SetActive(false);
+        Assert.False(AudioManager.LoopRunning("Environment/Platform_Move", null));
+    }
 }

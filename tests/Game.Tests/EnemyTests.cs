@@ -85,6 +85,27 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void CombatMusicStartsNearAggroedEnemiesAndEndsASecondAfterTheLastActiveOneDies()
+    {
+        PlayerRig.Build();
+        var fighting = Enemy(new Vector3(0, 1, 10), Vector3.back, e => e.stats.combatMusicWeight = 6);
+        var leftBehind = Enemy(new Vector3(3, 1, 10), Vector3.back, e => e.stats.combatMusicWeight = 6);
+        ParticleManager.instance.breadClips.AddComponent<ParticleSystem>();
+        ParticleManager.instance.deathSmoke.AddComponent<ParticleSystem>();
+        EngineLoop.Frames(10, 0.02f);
+        Assert.Equal(1, AudioManager.GetParameter("inCombat"));
+
+        // The other enemy's section unloads; it stays listed but is no longer active.
+        leftBehind.gameObject.SetActive(false);
+        fighting.RegisterHitEvent(new HitEvent(fighting, null, 150, Vector3.forward, fighting.transform.position, HITWEIGHT.Default));
+        EngineLoop.Frames(60, 0.02f);
+
+        Assert.True(fighting.dead);
+        Assert.Equal(0, AudioManager.GetParameter("inCombat"));
+        Assert.True(PlayerRig.exceptions.Count == 0, string.Join("\n", PlayerRig.exceptions));
+    }
+
+    [Fact]
     public void PersistentHitboxHitsAnEnemyStandingInItOnceEachCooldown()
     {
         PlayerRig.Build();
