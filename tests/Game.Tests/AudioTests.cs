@@ -117,5 +117,6 @@ public class AudioTests : GameTest
 
         go.SetActive(false);
         Assert.False(AudioManager.LoopRunning("Environment/Platform_Move", null));
+        Assert.False(AudioManager.LoopRunning("Environment/Platform_Idle", null));
     }
 }
